@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to Profile.
+/// </summary>
+public class DengZhuProfile : Profile
+{
+}

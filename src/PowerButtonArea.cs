@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PowerButtonArea : MonoBehaviour 
+{
+	public float radius;
+}
