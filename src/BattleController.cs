@@ -783,7 +783,7 @@ public class BattleController : MonoSingleton<BattleController>
 
 				// A win only begins after a 0.5 s wait, so the last hit's numbers and punch can
 				// play out before the models are destroyed.
-				Zalranex.YieldSeconds(this,.5f,new EventDelegate.Callback(()=>{
+				Aho.YieldSeconds(this,.5f,new EventDelegate.Callback(()=>{
 					if(rightR.key==bossName)
 					{
 						//	set stage clear
@@ -973,7 +973,7 @@ public class BattleController : MonoSingleton<BattleController>
 			if(leftProfile.health<=0)
 			{
 				//	开始模拟失败
-				Zalranex.YieldSeconds(this,1,new EventDelegate.Callback(()=>{
+				Aho.YieldSeconds(this,1,new EventDelegate.Callback(()=>{
 					if(leftGo!=null)
 					{
 						SetAnimShader(leftAnim,nguiShader);

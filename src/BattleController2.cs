@@ -50,7 +50,7 @@ public class BattleController2 : MonoBehaviour {
         bm2.Open( true );
         bm2.UpdatePanel( monsterRP );
 
-        Zalranex.YieldSeconds( this, timePerTurn, PlayerTurn );
+        Aho.YieldSeconds( this, timePerTurn, PlayerTurn );
     }
 
     private void PlayerTurn() {
@@ -68,7 +68,7 @@ public class BattleController2 : MonoBehaviour {
         }
         bm2.UpdatePanel( monsterRP );
         if ( monsterRP.health > 0 ) {
-            Zalranex.YieldSeconds( this, timePerTurn, MonsterTurn );
+            Aho.YieldSeconds( this, timePerTurn, MonsterTurn );
         } else {
             Win();
         }
@@ -86,7 +86,7 @@ public class BattleController2 : MonoBehaviour {
         }
         bm2.UpdatePanel( monsterRP );
         if ( g2.data.hp > 0 ) {
-            Zalranex.YieldSeconds( this, timePerTurn, PlayerTurn );
+            Aho.YieldSeconds( this, timePerTurn, PlayerTurn );
         } else {
             // Losing a fight is treated as impossible; reaching zero player health quits the
             // application.
@@ -98,7 +98,7 @@ public class BattleController2 : MonoBehaviour {
     private void Win() {
         // The wait gives the final hit and panel update one turn of display before the battle view
         // closes.
-        Zalranex.YieldSeconds( this, timePerTurn, delegate() {
+        Aho.YieldSeconds( this, timePerTurn, delegate() {
             if ( monsterGo != null ) {
                 Destroy( monsterGo );
             }

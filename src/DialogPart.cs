@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SimpleLocalization;
 
 [Serializable]
 public class DialogPart

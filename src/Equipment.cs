@@ -1,38 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// 装备类型
-/// </summary>
-public enum EquipmentType
-{
-    Unknown,
-    /// <summary>
-    /// 头部
-    /// </summary>
-    Head,
-    /// <summary>
-    /// 武器
-    /// </summary>
-    Weapon,
-    /// <summary>
-    /// 胸甲
-    /// </summary>
-    Cuirass
-}
-
-/// <summary>
-/// 资源
-/// </summary>
-public enum RateType
-{
-    /// <summary>
-    /// The numeric value indexes UIEquipmentTip.rateText, so reordering these changes the shown
-    /// label.
-    /// </summary>
-    金币,钻石,水晶
-}
-
-
 [System.Serializable]
 public class EquipmentProfile
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UHelper;
 
 /// <summary>
 /// Root menu of the scene: sets itself as the current menu on awake and wires every button to its

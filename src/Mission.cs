@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleLocalization;
 
 public abstract class Mission : MonoBehaviour
 {

@@ -48,7 +48,7 @@ public class MissionManager : MonoBehaviour
 	{
 		List<MissionInfo> ls = null;
 		string path = Aho.GetPlatformPath2() + "Save/Mission/" + fileName + ".unity3d"; 
-		if(SaveOrLoad.Load(path, false, out ls))
+		if(SaveOrLoad.Load(path, false, ref ls))
 		{
 			LoadData(ls, missionList);
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleLocalization;
 public class RandomText : MonoBehaviour
 {
 	public UILabel lab;

@@ -21,7 +21,7 @@ public class UISkillButton : MonoBehaviour
 		UIEventListener.Get(goBtn).onClick = delegate (GameObject go) {
 			BattleController bc = BattleController.Instance;
 			
-			if(bc.turn == Character.Role && bc.state == BattleState.HandleInput && allowToUse)
+			if(bc.turn == BattleTurn.Player && bc.state == BattleState.HandleInput && allowToUse)
 			{
 				bc.applySkillIndex = bMenu.btns.IndexOf(this);
 				
