@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// A full screen. ToMenu closes this menu, opens the target and remembers the way back; OnBack
+/// closes it and reopens the menu it came from. UIMenu.current follows.
+/// </summary>
+public class UIMenu : UIBehaviour
+{
+    public static UIMenu current;
+
+    public GameObject btnBack;
+
+    private UIMenu backMenu;
+
+    public void ToMenu(UIMenu menu)
+    {
+        if (menu == null)
+        {
+            Debug.LogWarning("ToMenu: no menu");
+            return;
+        }
+        menu.backMenu = this;
+        Open(false);
+        current = menu;
+        menu.Open(true);
+    }
+
+    public void OnBack()
+    {
+        Open(false);
+        if (backMenu != null)
+        {
+            current = backMenu;
+            backMenu.Open(true);
+        }
+    }
+}
