@@ -35,6 +35,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The dropped objects are switched off first, as when the player closes the game.
+            foreach (var c in components.ToArray()) Disable(c);
             foreach (var go in objects.ToArray())
             {
                 go.m_Destroyed = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -58,23 +57,9 @@ public static class PlayDriver
         Console.SetOut(output);
         try
         {
-            // Objects another test left behind go first, in a scratch folder, so that store
-            // listeners they hooked are unhooked.
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", NewDataDir());
-            CloseGame();
-            output.GetStringBuilder().Clear();
-
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             EngineHost.Reset();
             OnePF.OpenIAB.ResetForTest();
-            // Store listeners of objects dropped by a Reset without closing (no OnDisable) stay hooked.
-            foreach (FieldInfo f in typeof(OpenIABEventManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType))
-                {
-                    f.SetValue(null, null);
-                }
-            }
             Program.Start();
             foreach (object step in steps)
             {
@@ -92,22 +77,9 @@ public static class PlayDriver
         }
         finally
         {
-            CloseGame();
             Console.SetOut(console);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
         }
         return output.ToString();
-    }
-
-    /// <summary>The game's objects go, as when it closes (OnDisable unhooks the store listeners).</summary>
-    static void CloseGame()
-    {
-        foreach (GameObject go in EngineHost.SceneObjects())
-        {
-            if (go != null && go.transform.parent == null)
-            {
-                UnityEngine.Object.DestroyImmediate(go);
-            }
-        }
     }
 }
