@@ -177,8 +177,6 @@ public class UISpriteAnimation : MonoBehaviour
 	bool mPlaying = true;
 	EventDelegate.Callback mFinished;
 
-	public bool isPlaying { get { return mPlaying; } }
-
 	public void ResetToBeginning()
 	{
 		mElapsed = 0f;

@@ -4,19 +4,17 @@ using UnityEngine;
 /// <summary>A drawable UI rectangle. Nothing is drawn here: the widget only keeps its state.</summary>
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Top, TopRight, Left, Right, BottomLeft, Bottom, BottomRight }
 
 	int mWidth = 100;
 	int mHeight = 100;
 	int mDepth;
 	Color mColor = Color.white;
-	Pivot mPivot = Pivot.Center;
 
 	public int width { get { return mWidth; } set { mWidth = value; } }
 	public int height { get { return mHeight; } set { mHeight = value; } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public Color color { get { return mColor; } set { mColor = value; } }
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 
 	/// <summary>The colour's alpha.</summary>
 	public float alpha
@@ -36,7 +34,7 @@ public class UIWidget : MonoBehaviour
 /// <summary>Base of the image widgets (UISprite, UITexture).</summary>
 public abstract class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
+	public enum Type { Simple, Sliced, Filled }
 	public enum Flip { Nothing, Horizontally, Vertically, Both }
 
 	Type mType = Type.Simple;

@@ -72,16 +72,6 @@ namespace Spine
 			tracks[trackIndex] = new Track { anim = anim, events = events, loop = loop };
 		}
 
-		// Name of the animation playing on track 0, or null.
-		public string Current
-		{
-			get
-			{
-				Track t;
-				return tracks.TryGetValue(0, out t) ? t.anim.Name : null;
-			}
-		}
-
 		public void Update(float delta)
 		{
 			foreach (int index in new List<int>(tracks.Keys))

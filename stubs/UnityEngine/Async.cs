@@ -9,7 +9,6 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal int m_LastStep;
@@ -19,7 +18,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Root = routine;
             m_Stack.Push(routine);
         }
 
@@ -81,7 +79,6 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Progress; } }
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
@@ -144,8 +141,6 @@ namespace UnityEngine
     {
         internal GameObject[] m_Assets;
 
-        public Object mainAsset { get { return m_Assets != null && m_Assets.Length > 0 ? m_Assets[0] : null; } }
-
         /// <summary>The prefab of that name: the GameObject for type GameObject/Object, else its first component of the type.</summary>
         public Object Load(string name, Type type)
         {
@@ -158,8 +153,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public Object Load(string name) { return Load(name, typeof(Object)); }
 
         public AssetBundleRequest LoadAsync(string name, Type type)
         {
@@ -195,7 +188,6 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-        public string url { get { return m_Url; } }
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Progress; } }
         public string error { get { return m_Error; } }

@@ -137,13 +137,6 @@ namespace UnityEngine
                 }
                 coroutines.RemoveAll(x => x.m_Done);
 
-                foreach (var c in snap)
-                {
-                    if (c.m_Destroyed || !c.m_EnabledState || !c.m_Started) continue;
-                    var m = Callbacks.For(c.GetType()).LateUpdate;
-                    if (m != null) Call(c, m, null);
-                }
-
                 RunDestroys();
                 RunPendingLevel();
             }
@@ -377,7 +370,7 @@ namespace UnityEngine
     /// <summary>Message methods of a component type, found by name (any access, base classes included).</summary>
     internal sealed class Callbacks
     {
-        public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit;
+        public MethodInfo Awake, Start, Update, OnEnable, OnDisable, OnDestroy, OnApplicationQuit;
 
         static readonly Dictionary<Type, Callbacks> cache = new Dictionary<Type, Callbacks>();
         static readonly Dictionary<KeyValuePair<Type, string>, List<MethodInfo>> named = new Dictionary<KeyValuePair<Type, string>, List<MethodInfo>>();
@@ -392,7 +385,6 @@ namespace UnityEngine
                 cb.Awake = Find(t, "Awake");
                 cb.Start = Find(t, "Start");
                 cb.Update = Find(t, "Update");
-                cb.LateUpdate = Find(t, "LateUpdate");
                 cb.OnEnable = Find(t, "OnEnable");
                 cb.OnDisable = Find(t, "OnDisable");
                 cb.OnDestroy = Find(t, "OnDestroy");

@@ -28,13 +28,7 @@ namespace UnityEngine
             EngineHost.components.Add(m_Transform);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
 
         public int layer
         {
@@ -44,11 +38,8 @@ namespace UnityEngine
 
         public string tag
         {
-            get { return m_Tag; }
             set { m_Tag = value ?? "Untagged"; }
         }
-
-        public bool CompareTag(string tag) { return m_Tag == tag; }
 
         public bool activeSelf { get { return m_Active; } }
 
@@ -84,8 +75,6 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponentCore(typeof(T), true); }
 
-        public Component AddComponent(Type componentType) { return AddComponentCore(componentType, true); }
-
         internal Component AddComponentCore(Type type, bool required)
         {
             if (type == typeof(Transform)) return m_Transform;
@@ -94,7 +83,6 @@ namespace UnityEngine
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
                     if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponentCore(rc.m_Type0, true);
-                    if (rc.m_Type1 != null && GetComponent(rc.m_Type1) == null) AddComponentCore(rc.m_Type1, true);
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -174,20 +162,16 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 
         // ------------------------------------------------------------ messages
 
         /// <summary>Calls the method of that name (any access) on every MonoBehaviour of this object, when it is active. Silent when nothing receives it.</summary>
-        public void SendMessage(string methodName) { Send(methodName, null, false, SendMessageOptions.DontRequireReceiver); }
+        public void SendMessage(string methodName) { Send(methodName, null, false); }
 
-        public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.DontRequireReceiver); }
+        public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
-
-        internal bool Send(string methodName, object value, bool hasValue, SendMessageOptions options)
+        internal bool Send(string methodName, object value, bool hasValue)
         {
             bool received = false;
             if (!m_Destroyed && activeInHierarchy)
@@ -205,8 +189,6 @@ namespace UnityEngine
                     if (e != null) mb.StartCoroutine(e);
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             return received;
         }
 
@@ -238,14 +220,6 @@ namespace UnityEngine
             foreach (var go in EngineHost.objects)
                 if (!go.m_Destroyed && go.m_Tag == tag && !go.IsAsset && go.activeInHierarchy) return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineHost.objects)
-                if (!go.m_Destroyed && go.m_Tag == tag && !go.IsAsset && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
 
         /// <summary>The first active scene object with that name (or a path "a/b" ending at it).</summary>
@@ -283,29 +257,13 @@ namespace UnityEngine
             set { if (m_GameObject != null) m_GameObject.name = value; else m_Name = value; }
         }
 
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag) { return m_GameObject.m_Tag == tag; }
-
         public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
         public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-        public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -341,17 +299,6 @@ namespace UnityEngine
             EngineHost.coroutines.Add(co);
             co.Step();
             return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.m_Owner, this)) routine.m_Done = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in EngineHost.coroutines)
-                if (ReferenceEquals(co.m_Owner, this) && co.m_Root == routine) co.m_Done = true;
         }
 
         public void StopAllCoroutines()

@@ -19,8 +19,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return m_Id; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other)
@@ -42,8 +40,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object x, Object y) { return !(x == y); }
 
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
         // ------------------------------------------------------------ destroy
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -52,12 +48,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             EngineHost.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            EngineHost.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -86,8 +76,6 @@ namespace UnityEngine
             return found.Count > 0 ? found[0] : null;
         }
 
-        public static Object[] FindObjectsOfType(Type type) { return FindAll(type, true).ToArray(); }
-
         static List<Object> FindAll(Type type, bool all)
         {
             var list = new List<Object>();
@@ -106,8 +94,6 @@ namespace UnityEngine
         }
 
         // ------------------------------------------------------------ instantiate
-
-        public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 
@@ -239,34 +225,20 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1,
-    }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName) { componentMenu = menuName; }
-        public string componentMenu { get; private set; }
+        public AddComponentMenu(string menuName) { }
     }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
-    public sealed class ExecuteInEditMode : Attribute { }
 
     /// <summary>AddComponent adds the named component types first when the object lacks them.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
 }

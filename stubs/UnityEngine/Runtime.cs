@@ -10,47 +10,24 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
     }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown,
+        Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish, Unknown,
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Menu = 319,
-        Mouse0 = 323, Mouse1 = 324,
     }
 
     public static class Debug
     {
         public static void Log(object message) { Write("Log", message); }
-        public static void Log(object message, Object context) { Write("Log", message); }
         public static void LogWarning(object message) { Write("Warning", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
-        public static void LogError(object message, Object context) { Write("Error", message); }
-        public static void LogException(Exception exception) { EngineHost.LogException(exception); }
 
         static void Write(string level, object message)
         {
@@ -68,28 +45,21 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return EngineHost.FrameTime; } }
-        public static float time { get { return EngineHost.time; } }
         public static float unscaledTime { get { return EngineHost.time; } }
         public static float unscaledDeltaTime { get { return EngineHost.FrameTime; } }
-        public static float realtimeSinceStartup { get { return EngineHost.time; } }
-        public static int frameCount { get { return EngineHost.frameCount; } }
     }
 
     public static class Input
     {
         /// <summary>True during the frame after EngineHost.PressKey(key).</summary>
         public static bool GetKeyDown(KeyCode key) { return EngineHost.keysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return EngineHost.keysDown.Contains(key); }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, -5); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, -5); }
-
         /// <summary>
         /// Plain 2D pick: the enabled BoxCollider of an active scene object on a layer in the mask whose world box
-        /// (centre = position + center, half size = size * lossyScale / 2) holds the ray origin's x,y. Boxes ahead
+        /// (centre = position, half size = size * lossyScale / 2) holds the ray origin's x,y. Boxes ahead
         /// along the ray win over those behind it; the nearest wins; ties go to the earlier object.
         /// </summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -108,7 +78,7 @@ namespace UnityEngine
                     var box = c as BoxCollider;
                     if (box == null || box.m_Destroyed || !box.enabled) continue;
                     var ls = go.transform.lossyScale;
-                    var centre = go.transform.position + Vector3.Scale(box.center, ls);
+                    var centre = go.transform.position;
                     if (Math.Abs(o.x - centre.x) > Math.Abs(box.size.x * ls.x) / 2f) continue;
                     if (Math.Abs(o.y - centre.y) > Math.Abs(box.size.y * ls.y) / 2f) continue;
                     float along = dz == 0f ? 0f : (centre.z - o.z) * Math.Sign(dz);
@@ -126,8 +96,6 @@ namespace UnityEngine
             }
             if (best == null) return false;
             hitInfo.m_Collider = best;
-            hitInfo.m_Distance = bestDist;
-            hitInfo.m_Point = new Vector3(o.x, o.y, best.transform.position.z);
             return true;
         }
     }
@@ -152,7 +120,6 @@ namespace UnityEngine
         public static string dataPath { get { return BaseDir + "/Data"; } }
         public static string streamingAssetsPath { get { return BaseDir + "/StreamingAssets"; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         public static SystemLanguage systemLanguage
@@ -263,13 +230,6 @@ namespace UnityEngine
             return t != null && t.Type == JTokenType.Integer ? (int)t : defaultValue;
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            var t = Data[key];
-            return t != null && t.Type == JTokenType.Float ? (float)t : defaultValue;
-        }
-
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
@@ -278,12 +238,7 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Data[key] = new JValue((long)value); Write(); }
-        public static void SetFloat(string key, float value) { Data[key] = new JValue((double)value); Write(); }
         public static void SetString(string key, string value) { Data[key] = new JValue(value ?? ""); Write(); }
-
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Write(); }
-        public static void DeleteAll() { Data.RemoveAll(); Write(); }
-        public static void Save() { Write(); }
     }
 
     public static class Resources

@@ -9,8 +9,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
         void Authenticate(Action<bool> callback);
     }
 }
@@ -22,8 +20,6 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public bool authenticated { get; set; }
-            public string userName { get { return "Player"; } }
-            public string id { get { return "local"; } }
 
             public void Authenticate(Action<bool> callback)
             {

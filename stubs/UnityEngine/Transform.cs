@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine (not available here): Transform (hierarchy, local and world position/scale; rotation is stored but always treated as identity).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -25,12 +24,6 @@ namespace UnityEngine
         }
 
         public Quaternion localRotation
-        {
-            get { return m_LocalRotation; }
-            set { m_LocalRotation = value; }
-        }
-
-        public Quaternion rotation
         {
             get { return m_LocalRotation; }
             set { m_LocalRotation = value; }
@@ -69,8 +62,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform parent) { SetParent(parent, true); }
-
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, m_Parent)) return;
@@ -96,16 +87,6 @@ namespace UnityEngine
             EngineHost.SyncTree(m_GameObject);
         }
 
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t.m_Parent != null) t = t.m_Parent;
-                return t;
-            }
-        }
-
         public int childCount { get { return m_Children.Count; } }
 
         public Transform GetChild(int index) { return m_Children[index]; }
@@ -125,16 +106,5 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform Find(string name) { return FindChild(name); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.m_Parent)
-                if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
-
-        public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
     }
 }
