@@ -23,14 +23,7 @@ public class DiamondShop : UIMenu
 
     protected override void OnAwake()
     {
-        openState = OpenState.Closed;
-        if (btnBack != null)
-        {
-            UIEventListener.Get(btnBack).onClick = (go) =>
-            {
-                OnBack();
-            };
-        }
+        base.OnAwake();
 
         for (int i = 0, imax = btnBuys.Count; i < imax && i < skus.Count; i++)
         {

@@ -1,19 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Stage screen of the main menu: opened by btnStage; only its back button is built here.
+/// Stage screen of the main menu: opened by btnStage.
 /// </summary>
 public class StageMenu : UIMenu
 {
-    protected override void OnAwake()
-    {
-        openState = OpenState.Closed;
-        if (btnBack != null)
-        {
-            UIEventListener.Get(btnBack).onClick = (go) =>
-            {
-                OnBack();
-            };
-        }
-    }
 }

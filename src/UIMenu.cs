@@ -12,6 +12,21 @@ public class UIMenu : UIBehaviour
 
     private UIMenu backMenu;
 
+    /// <summary>
+    /// A menu starts closed, and its back button returns the way it came.
+    /// </summary>
+    protected override void OnAwake()
+    {
+        openState = OpenState.Closed;
+        if (btnBack != null)
+        {
+            UIEventListener.Get(btnBack).onClick = (go) =>
+            {
+                OnBack();
+            };
+        }
+    }
+
     public void ToMenu(UIMenu menu)
     {
         if (menu == null)
