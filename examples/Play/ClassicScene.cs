@@ -16,39 +16,17 @@ public static class ClassicScene
 
     public static void Build()
     {
-        GameObject uiRoot = Ui.Go("UI Root", null);
-        uiRoot.AddComponent<UIRoot>();
-        Camera cam = Ui.Add<Camera>("Camera", uiRoot);
-        cam.gameObject.tag = "MainCamera";
+        GameObject uiRoot = Ui.Root(true);
 
         // ---- map ------------------------------------------------------------------------------
-        GameObject mapRoot = Ui.Go("mapRoot", uiRoot);
-        mapRoot.AddComponent<UIPanel>();
-        GameObject pnlDengzhu = Ui.Go("pnlDengzhu", mapRoot);
-        GameObject pnlMonster = Ui.Go("pnlMonster", mapRoot);
-        GameObject roleRoot = Ui.Go("roleRoot", mapRoot);
-        GameObject pnlMapAboveRole = Ui.Go("pnlMapAboveRole", mapRoot);
-        GameObject tipRoot = Ui.Go("tipRoot", mapRoot);
-
-        GameObject mapGo = Ui.Go("MapManager", uiRoot);
-        MapManager mapMgr = mapGo.AddComponent<MapManager>();
-        mapGo.AddComponent<MoveController>();
-        mapMgr.mapRoot = mapRoot;
-        mapMgr.roleRoot = roleRoot;
-        mapMgr.pnlMapAboveRole = pnlMapAboveRole;
-        mapMgr.pnlDengzhu = pnlDengzhu;
-        mapMgr.pnlMonster = pnlMonster;
-        mapMgr.doorMgr = Content.AddDoors(mapGo);
-        mapMgr.npcMgr = Content.AddNpcs(mapGo);
+        GameObject tipRoot;
+        Content.AddMap(uiRoot, uiRoot, false, out tipRoot);
 
         // ---- HUD root, fader, tap marker ---------------------------------------------------------
         Ui.Add<HUDRoot>("HUDRoot", uiRoot);
         Ui.Add<FadeInOut>("FadeInOut", uiRoot);
 
-        UISelectTiper selectTiper = Ui.Add<UISelectTiper>("UISelectTiper", uiRoot);
-        selectTiper.tipRoot = tipRoot;
-        selectTiper.moveableTip = MarkerPrefab("moveableTip");
-        selectTiper.unmoveableTip = MarkerPrefab("unmoveableTip");
+        UISelectTiper selectTiper = Content.AddSelectTiper(uiRoot, tipRoot, false);
 
         // ---- the classic controller object --------------------------------------------------------
         GameObject classic = Ui.Go("Classic", uiRoot);
@@ -129,29 +107,21 @@ public static class ClassicScene
         tip.btnCancel.transform.localPosition = new Vector3(-100f, -100f, 0f);
 
         // Teleport: a button per unlocked floor.
-        GameObject pnlTransmit = Ui.Go("pnlTransmit", classic);
-        pnlTransmit.transform.localPosition = new Vector3(0f, 0f, -200f);
-        transmit.rootGo = pnlTransmit;
-        Ui.Label("labTitle", pnlTransmit).text = "Floors";
-        transmit.grid = Ui.Add<UIGrid>("grid", pnlTransmit);
+        transmit.rootGo = Popup("pnlTransmit", classic);
+        Ui.Label("labTitle", transmit.rootGo).text = "Floors";
+        transmit.grid = Ui.Add<UIGrid>("grid", transmit.rootGo);
         transmit.btnPrefab = FloorButtonPrefab();
-        transmit.btnBack = BackButton(pnlTransmit);
-        pnlTransmit.SetActive(false);
+        transmit.btnBack = BackButton(transmit.rootGo);
 
         // Monster book: a UIMonsterInfo row per kind of monster on the floor.
-        GameObject pnlBook = Ui.Go("pnlBook", classic);
-        pnlBook.transform.localPosition = new Vector3(0f, 0f, -200f);
-        book.rootGo = pnlBook;
-        book.grid = Ui.Add<UIGrid>("grid", pnlBook);
+        book.rootGo = Popup("pnlBook", classic);
+        book.grid = Ui.Add<UIGrid>("grid", book.rootGo);
         book.infoPrefab = MonsterInfoPrefab();
-        book.btnBack = BackButton(pnlBook);
-        pnlBook.SetActive(false);
+        book.btnBack = BackButton(book.rootGo);
 
         // Shop: goods set 1 (the status bar's shop).
-        GameObject pnlShop = Ui.Go("pnlShop", classic);
-        pnlShop.transform.localPosition = new Vector3(0f, 0f, -200f);
-        shop.rootGo = pnlShop;
-        GameObject goods1 = Ui.Go("goods1", pnlShop);
+        shop.rootGo = Popup("pnlShop", classic);
+        GameObject goods1 = Ui.Go("goods1", shop.rootGo);
         Goods(goods1, "btnBuyHp", ShopBtn.CostType.Glod, 10, ShopBtn.GoodsType.HpUp, 100, "HP +100");
         Goods(goods1, "btnBuyAtk", ShopBtn.CostType.Glod, 20, ShopBtn.GoodsType.AtkUp, 2, "ATK +2");
         Goods(goods1, "btnBuyDef", ShopBtn.CostType.Glod, 20, ShopBtn.GoodsType.DefUp, 2, "DEF +2");
@@ -162,8 +132,7 @@ public static class ClassicScene
         Goods(goods1, "btnBuyGlod", ShopBtn.CostType.Diamond, 1, ShopBtn.GoodsType.GlodUp, 50, "Gold +50");
         LayoutColumn(goods1, 0f, 300f, 80f);
         shop.goods.Add(goods1);
-        shop.btnBack = BackButton(pnlShop);
-        pnlShop.SetActive(false);
+        shop.btnBack = BackButton(shop.rootGo);
     }
 
     /// <summary>The asset bundle the Loading scene opens for map part 7.</summary>
@@ -202,25 +171,10 @@ public static class ClassicScene
     public static RoleManager AddMonsterRoles(GameObject parent)
     {
         RoleManager mgr = Ui.Add<RoleManager>("monsters", parent);
-        MonsterRole(mgr.gameObject, "slime", "史莱姆", 50, 20, 2, 5, 10);
-        MonsterRole(mgr.gameObject, "bat", "蝙蝠", 60, 60, 12, 10, 20);
-        MonsterRole(mgr.gameObject, "huolong", "火龙", 100, 60, 15, 50, 100);
+        Content.MonsterRole(mgr.gameObject, "slime", "史莱姆", 50, 20, 2, 1, 5, 10);
+        Content.MonsterRole(mgr.gameObject, "bat", "蝙蝠", 60, 60, 12, 1, 10, 20);
+        Content.MonsterRole(mgr.gameObject, "huolong", "火龙", 100, 60, 15, 1, 50, 100);
         return mgr;
-    }
-
-    static Role MonsterRole(GameObject parent, string key, string nameKey, int hp, int atk, int def, int exp, int glod)
-    {
-        Role r = Ui.Add<Role>(key, parent);
-        r.key = key;
-        r.nameKey = nameKey;
-        RoleProfile row = new RoleProfile();
-        row.health = hp;
-        row.damage = atk;
-        row.defence = def;
-        row.experience = exp;
-        row.buy = glod;
-        r.profileList.Add(row);
-        return r;
     }
 
     static void Goods(GameObject parent, string name, ShopBtn.CostType costType, int cost, ShopBtn.GoodsType goodsType, int amount, string text)
@@ -234,10 +188,20 @@ public static class ClassicScene
         Ui.Label("labGoods", go).text = text + " / " + cost + " " + costType;
     }
 
-    static GameObject BackButton(GameObject parent)
+    /// <summary>A popup of the classic object (teleport, book, shop): a panel in front of the map.</summary>
+    static GameObject Popup(string name, GameObject parent)
     {
-        GameObject btnBack = Ui.Button("btnBack", parent);
+        GameObject pnl = Ui.Go(name, parent);
+        pnl.transform.localPosition = new Vector3(0f, 0f, -200f);
+        return pnl;
+    }
+
+    /// <summary>A popup's back button, added last, at the bottom; the popup starts hidden.</summary>
+    static GameObject BackButton(GameObject popup)
+    {
+        GameObject btnBack = Ui.Button("btnBack", popup);
         btnBack.transform.localPosition = new Vector3(0f, -320f, 0f);
+        popup.SetActive(false);
         return btnBack;
     }
 
@@ -267,14 +231,6 @@ public static class ClassicScene
         info.location = Ui.Go("location", p);
         info.location.transform.localPosition = new Vector3(0f, 0f, 0f);
         return info;
-    }
-
-    static GameObject MarkerPrefab(string name)
-    {
-        GameObject p = EngineHost.NewPrefab(name);
-        p.layer = Ui.Layer;
-        p.AddComponent<UISprite>().spriteName = name;
-        return p;
     }
 
     /// <summary>Places the children top to bottom, step apart, starting at (x, y).</summary>

@@ -8,7 +8,7 @@ using UnityEngine;
 /// (Spine data with "attack" and skill animations carrying a "combo" event) and the bundles
 /// LoadToPlayxuzhang, zhanshiInMap, cikeInMap and mofashiInMap. Art is blank: atlases answer any
 /// sprite, textures and clips are named placeholders. The helpers are public so other scenes and
-/// bundles (the classic mode) can reuse the same content.
+/// bundles (the classic mode) can reuse the same content, and the map both map scenes hold.
 /// Ids follow the shared table: items 1-3 keys, 5/6/7 potions, 8/9 gems, 25 shoe, 32 book,
 /// 1100 cross, 1002 EXPx2, 2004 GLODx2; doors 1-3 (= key id); monsters 1 slime, 2 bat, 3 boss1,
 /// 4 huolong; NPC 1; event 1 (battle trigger).
@@ -155,6 +155,66 @@ public static class Content
         return parts;
     }
 
+    // ------------------------------------------------------------------------------- map scenes
+
+    /// <summary>
+    /// The map of StoryMode and ClassicMode: mapRoot (a UIPanel, under parent) with the panels the
+    /// floor is drawn on, and the MapManager object (MoveController beside it) under the UI root,
+    /// holding the doors and the NPC and, with heroes, the heroes' equipment, roles and battle
+    /// prefabs. tipRoot is the panel the tap marker draws in.
+    /// </summary>
+    public static MapManager AddMap(GameObject uiRoot, GameObject parent, bool heroes, out GameObject tipRoot)
+    {
+        GameObject mapRoot = Ui.Go("mapRoot", parent);
+        mapRoot.AddComponent<UIPanel>();
+        GameObject pnlDengzhu = Ui.Go("pnlDengzhu", mapRoot);
+        GameObject pnlMonster = Ui.Go("pnlMonster", mapRoot);
+        GameObject roleRoot = Ui.Go("roleRoot", mapRoot);
+        GameObject pnlMapAboveRole = Ui.Go("pnlMapAboveRole", mapRoot);
+        tipRoot = Ui.Go("tipRoot", mapRoot);
+
+        GameObject mapGo = Ui.Go("MapManager", uiRoot);
+        MapManager mapMgr = mapGo.AddComponent<MapManager>();
+        mapGo.AddComponent<MoveController>();
+        mapMgr.mapRoot = mapRoot;
+        mapMgr.roleRoot = roleRoot;
+        mapMgr.pnlMapAboveRole = pnlMapAboveRole;
+        mapMgr.pnlDengzhu = pnlDengzhu;
+        mapMgr.pnlMonster = pnlMonster;
+        if (heroes)
+        {
+            mapMgr.equipmentMgr = AddEquipment(mapGo);
+            mapMgr.roleMgr = AddHeroRoles(mapGo);
+            mapMgr.roleInRoom = AddHeroPrefabsInRoom(mapGo);
+        }
+        mapMgr.doorMgr = AddDoors(mapGo);
+        mapMgr.npcMgr = AddNpcs(mapGo);
+        return mapMgr;
+    }
+
+    /// <summary>
+    /// The tap marker under the UI root: UISelectTiper drawing its movable and unmovable marks in
+    /// tipRoot, each mark captioned when captions is set.
+    /// </summary>
+    public static UISelectTiper AddSelectTiper(GameObject uiRoot, GameObject tipRoot, bool captions)
+    {
+        UISelectTiper selectTiper = Ui.Add<UISelectTiper>("UISelectTiper", uiRoot);
+        selectTiper.tipRoot = tipRoot;
+        selectTiper.moveableTip = MarkerPrefab("moveableTip", captions ? "movable" : null);
+        selectTiper.unmoveableTip = MarkerPrefab("unmoveableTip", captions ? "unmovable" : null);
+        return selectTiper;
+    }
+
+    /// <summary>A tap mark: a prefab showing its sprite, with a MapCaption when caption is given.</summary>
+    static GameObject MarkerPrefab(string name, string caption)
+    {
+        GameObject p = EngineHost.NewPrefab(name);
+        p.layer = Ui.Layer;
+        p.AddComponent<UISprite>().spriteName = name;
+        if (caption != null) Caption(p, "labMarker", caption);
+        return p;
+    }
+
     // ------------------------------------------------------------------------------- bundles
 
     public static void RegisterBundles()
@@ -283,19 +343,16 @@ public static class Content
         string[] names = { "Blue", "Yellow", "Red" };
         for (int i = 0; i < names.Length; i++)
         {
-            DoorProfile p = Ui.Add<DoorProfile>("door" + (i + 1), mgr.gameObject);
-            p.hashId = i + 1;
+            DoorProfile p = MapProfile<DoorProfile>(mgr, "door", i + 1, "door" + names[i]);
             p.type = (DoorType)i;
             p.needKey = 1;
-            GameObject prefab = SpritePrefab("door" + names[i], "door" + names[i]);
             // The opening plays when the door is opened (DoorAccepter enables it).
-            UISpriteAnimation anim = prefab.AddComponent<UISpriteAnimation>();
+            UISpriteAnimation anim = p.prefab.AddComponent<UISpriteAnimation>();
             anim.namePrefix = "door" + names[i] + "_";
             anim.frameCount = 4;
             anim.framesPerSecond = 12;
             anim.enabled = false;
-            Caption(prefab, "labDoor", names[i] + " Door");
-            p.prefab = prefab;
+            Caption(p.prefab, "labDoor", names[i] + " Door");
         }
         return mgr;
     }
@@ -327,10 +384,8 @@ public static class Content
     public static ProfileManager AddEvents(GameObject parent)
     {
         ProfileManager mgr = Ui.Add<ProfileManager>("eventMgr", parent);
-        EventProfile p = Ui.Add<EventProfile>("event1", mgr.gameObject);
-        p.hashId = 1;
+        EventProfile p = MapProfile<EventProfile>(mgr, "event", 1, "event_trigger");
         p.eventType = EventProfile.EType.BattleTrigger;
-        p.prefab = SpritePrefab("event_trigger", "event_trigger");
         Caption(p.prefab, "labEvent", "Battle Trigger");
         return mgr;
     }
@@ -339,12 +394,10 @@ public static class Content
     public static ProfileManager AddNpcs(GameObject parent)
     {
         ProfileManager mgr = Ui.Add<ProfileManager>("npcMgr", parent);
-        NPCProfile p = Ui.Add<NPCProfile>("npc1", mgr.gameObject);
-        p.hashId = 1;
+        NPCProfile p = MapProfile<NPCProfile>(mgr, "npc", 1, "npc_oldman");
         p.tiggerType = NPCTriggerType.Dialog;
         p.storyDialogId = 3;
         p.normalDialogId = 4;
-        p.prefab = SpritePrefab("npc_oldman", "npc_oldman");
         Caption(p.prefab, "labNpc", "Old Man");
         return mgr;
     }
@@ -353,10 +406,17 @@ public static class Content
     public static ProfileManager AddDengZhu(GameObject parent)
     {
         ProfileManager mgr = Ui.Add<ProfileManager>("dengzhuMgr", parent);
-        DengZhuProfile p = Ui.Add<DengZhuProfile>("dengzhu1", mgr.gameObject);
-        p.hashId = 1;
-        p.prefab = SpritePrefab("dengzhu", "dengzhu");
+        MapProfile<DengZhuProfile>(mgr, "dengzhu", 1, "dengzhu");
         return mgr;
+    }
+
+    /// <summary>A map object's profile (object name + id) whose prefab shows the sprite of that name.</summary>
+    static T MapProfile<T>(ProfileManager mgr, string name, int id, string sprite) where T : Profile
+    {
+        T p = Ui.Add<T>(name + id, mgr.gameObject);
+        p.hashId = id;
+        p.prefab = SpritePrefab(sprite, sprite);
+        return p;
     }
 
     // ------------------------------------------------------------------------------- dialogs
@@ -469,23 +529,29 @@ public static class Content
     public static RoleManager AddMonsterRoles(GameObject parent)
     {
         RoleManager mgr = Ui.Add<RoleManager>("monsters", parent);
-        NewRole(mgr.gameObject, "slime", "史莱姆").profileList.Add(Row(50, 15, 2, 1, 20, 10));
-        NewRole(mgr.gameObject, "bat", "蝙蝠").profileList.Add(Row(80, 60, 5, 3, 40, 20));
-        Role boss = NewRole(mgr.gameObject, "boss1", "骷髅王");
-        boss.profileList.Add(Row(90, 25, 5, 5, 100, 100));
-        boss.allSkills.Add(Skill(1, 5));
+        MonsterRole(mgr.gameObject, "slime", "史莱姆", 50, 15, 2, 1, 20, 10);
+        MonsterRole(mgr.gameObject, "bat", "蝙蝠", 80, 60, 5, 3, 40, 20);
+        BossSkill(MonsterRole(mgr.gameObject, "boss1", "骷髅王", 90, 25, 5, 5, 100, 100), "zhongji", 5);
+        BossSkill(MonsterRole(mgr.gameObject, "huolong", "火龙", 400, 80, 30, 10, 500, 500), "huoyan", 20);
+        return mgr;
+    }
+
+    /// <summary>A monster's role: one row of stats, the exp and gold (buy) it gives.</summary>
+    public static Role MonsterRole(GameObject parent, string key, string nameKey, int hp, int atk, int def, int level, int exp, int buy)
+    {
+        Role r = NewRole(parent, key, nameKey);
+        r.profileList.Add(Row(hp, atk, def, level, exp, buy));
+        return r;
+    }
+
+    /// <summary>A boss's skill (one turn, damage per level), used by itself every 3rd turn.</summary>
+    static void BossSkill(Role boss, string key, int damagePerLevel)
+    {
+        boss.allSkills.Add(Skill(1, damagePerLevel));
         StringPairInt auto = new StringPairInt();
-        auto.key = "zhongji";
+        auto.key = key;
         auto.val = 3;
         boss.autoSkills.Add(auto);
-        Role huolong = NewRole(mgr.gameObject, "huolong", "火龙");
-        huolong.profileList.Add(Row(400, 80, 30, 10, 500, 500));
-        huolong.allSkills.Add(Skill(1, 20));
-        StringPairInt auto2 = new StringPairInt();
-        auto2.key = "huoyan";
-        auto2.val = 3;
-        huolong.autoSkills.Add(auto2);
-        return mgr;
     }
 
     // ------------------------------------------------------------------------------- equipment

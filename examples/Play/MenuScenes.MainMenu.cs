@@ -17,7 +17,7 @@ public static partial class MenuScenes
     /// </summary>
     public static void BuildMainMenu()
     {
-        GameObject uiRoot = UiRoot();
+        GameObject uiRoot = Ui.Root();
 
         GameObject clouds = Ui.Go("CloudInMainMenu", uiRoot);
         clouds.transform.localPosition = new Vector3(0f, 400f, 0f);

@@ -24,20 +24,11 @@ public static partial class MenuScenes
         "Now it is your turn.",
     };
 
-    /// <summary>A scene's UI root with its camera.</summary>
-    public static GameObject UiRoot()
-    {
-        GameObject uiRoot = Ui.Go("UI Root", null);
-        uiRoot.AddComponent<UIRoot>();
-        Ui.Add<Camera>("Camera", uiRoot);
-        return uiRoot;
-    }
-
     // ---------------------------------------------------------------------------------- Loading
 
     public static void BuildLoading()
     {
-        GameObject uiRoot = UiRoot();
+        GameObject uiRoot = Ui.Root();
         UILoading loading = Ui.Add<UILoading>("UILoading", uiRoot);
         loading.spBar = Ui.Sprite("spBar", loading.gameObject);
         loading.spBar.width = 4;
@@ -53,18 +44,12 @@ public static partial class MenuScenes
 
     public static void BuildCartoon()
     {
-        GameObject uiRoot = UiRoot();
-        GameObject go = Ui.Go("Cartoon", uiRoot);
-        Cartoon cartoon = go.AddComponent<Cartoon>();
         // The whole screen takes the click; it opens when the first panel has appeared.
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.size = new Vector3(1280f, 720f, 1f);
-        box.enabled = false;
-
+        Cartoon cartoon = ClickScreen<Cartoon>("Cartoon");
         cartoon.gos = new GameObject[CartoonTexts.Length];
         for (int i = 0; i < CartoonTexts.Length; i++)
         {
-            GameObject panel = Ui.Go("panel" + i, go);
+            GameObject panel = Ui.Go("panel" + i, cartoon.gameObject);
             UITexture tex = panel.AddComponent<UITexture>();
             tex.mainTexture = new Texture("cartoon" + i);
             tex.alpha = 0f;
@@ -84,19 +69,24 @@ public static partial class MenuScenes
 
     public static void BuildEnd()
     {
-        GameObject uiRoot = UiRoot();
-        GameObject go = Ui.Go("GameEnd", uiRoot);
-        GameEnd end = go.AddComponent<GameEnd>();
         // Clicks are off until the picture has faded in and 3 more seconds passed.
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.size = new Vector3(1280f, 720f, 1f);
-        box.enabled = false;
-
-        end.ui = Ui.Add<UITexture>("texEnd", go);
+        GameEnd end = ClickScreen<GameEnd>("GameEnd");
+        end.ui = Ui.Add<UITexture>("texEnd", end.gameObject);
         end.ui.alpha = 0f;
         Ui.Label("labEnd", end.ui.gameObject).text = "Thank you for playing!";
         end.tex = new Texture("storyEnd");
         end.tex1 = new Texture("classicEnd");
         end.duration = 1f;
+    }
+
+    /// <summary>T on a whole-screen object under a new UI root; its collider is off until T turns it on.</summary>
+    static T ClickScreen<T>(string name) where T : Component
+    {
+        GameObject go = Ui.Go(name, Ui.Root());
+        T screen = go.AddComponent<T>();
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.size = new Vector3(1280f, 720f, 1f);
+        box.enabled = false;
+        return screen;
     }
 }

@@ -40,7 +40,7 @@ public static class RootScene
 
     static void BuildLogo()
     {
-        GameObject uiRoot = MenuScenes.UiRoot();
+        GameObject uiRoot = Ui.Root();
         GameObject logoGo = Ui.Go("Logo", uiRoot);
         Logo logo = logoGo.AddComponent<Logo>();
         logo.delay = 3f;

@@ -27,10 +27,7 @@ public static class StoryScene
 
     public static void Build()
     {
-        GameObject uiRoot = Ui.Go("UI Root", null);
-        uiRoot.AddComponent<UIRoot>();
-        Camera cam = Ui.Add<Camera>("Camera", uiRoot);
-        cam.gameObject.tag = "MainCamera";
+        GameObject uiRoot = Ui.Root(true);
 
         // ---- story HUD (the map is part of it: the battle room replaces both) -------------------
         GameObject baseGo = Ui.Go("BaseMenu", uiRoot);
@@ -39,27 +36,9 @@ public static class StoryScene
         baseMenu.goInMap = goInMap;
 
         // ---- map ------------------------------------------------------------------------------
-        GameObject mapRoot = Ui.Go("mapRoot", goInMap);
-        UIPanel mapPanel = mapRoot.AddComponent<UIPanel>();
-        GameObject pnlDengzhu = Ui.Go("pnlDengzhu", mapRoot);
-        GameObject pnlMonster = Ui.Go("pnlMonster", mapRoot);
-        GameObject roleRoot = Ui.Go("roleRoot", mapRoot);
-        GameObject pnlMapAboveRole = Ui.Go("pnlMapAboveRole", mapRoot);
-        GameObject tipRoot = Ui.Go("tipRoot", mapRoot);
-
-        GameObject mapGo = Ui.Go("MapManager", uiRoot);
-        MapManager mapMgr = mapGo.AddComponent<MapManager>();
-        mapGo.AddComponent<MoveController>();
-        mapMgr.mapRoot = mapRoot;
-        mapMgr.roleRoot = roleRoot;
-        mapMgr.pnlMapAboveRole = pnlMapAboveRole;
-        mapMgr.pnlDengzhu = pnlDengzhu;
-        mapMgr.pnlMonster = pnlMonster;
-        mapMgr.equipmentMgr = Content.AddEquipment(mapGo);
-        mapMgr.roleMgr = Content.AddHeroRoles(mapGo);
-        mapMgr.roleInRoom = Content.AddHeroPrefabsInRoom(mapGo);
-        mapMgr.doorMgr = Content.AddDoors(mapGo);
-        mapMgr.npcMgr = Content.AddNpcs(mapGo);
+        GameObject tipRoot;
+        MapManager mapMgr = Content.AddMap(uiRoot, goInMap, true, out tipRoot);
+        UIPanel mapPanel = mapMgr.mapRoot.GetComponent<UIPanel>();
 
         GameObject clouds = Ui.Go("CloudInPlay", goInMap);
         CloudInPlay cloudInPlay = clouds.AddComponent<CloudInPlay>();
@@ -76,10 +55,7 @@ public static class StoryScene
 
         Ui.Add<FadeInOut>("FadeInOut", uiRoot);
 
-        UISelectTiper selectTiper = Ui.Add<UISelectTiper>("UISelectTiper", uiRoot);
-        selectTiper.tipRoot = tipRoot;
-        selectTiper.moveableTip = MarkerPrefab("moveableTip");
-        selectTiper.unmoveableTip = MarkerPrefab("unmoveableTip");
+        UISelectTiper selectTiper = Content.AddSelectTiper(uiRoot, tipRoot, true);
 
         // ---- the HUD's hero panel, map buttons and tips ----------------------------------------------
         baseMenu.selectTiper = selectTiper;
@@ -215,15 +191,6 @@ public static class StoryScene
             gc.enabled = false;
             baseMenu.LoadToMainMenu();
         };
-    }
-
-    static GameObject MarkerPrefab(string name)
-    {
-        GameObject p = EngineHost.NewPrefab(name);
-        p.layer = Ui.Layer;
-        p.AddComponent<UISprite>().spriteName = name;
-        Content.Caption(p, "labMarker", name == "moveableTip" ? "movable" : "unmovable");
-        return p;
     }
 
     static T Tip<T>(string name, GameObject parent) where T : GenericTip

@@ -8,6 +8,16 @@ public static class Ui
 {
     public const int Layer = 8;
 
+    /// <summary>A scene's UI root with its camera; the map scenes tag the camera MainCamera.</summary>
+    public static GameObject Root(bool mainCamera = false)
+    {
+        GameObject uiRoot = Go("UI Root", null);
+        uiRoot.AddComponent<UIRoot>();
+        Camera cam = Add<Camera>("Camera", uiRoot);
+        if (mainCamera) cam.gameObject.tag = "MainCamera";
+        return uiRoot;
+    }
+
     public static GameObject Go(string name, GameObject parent)
     {
         var go = new GameObject(name);
