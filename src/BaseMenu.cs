@@ -41,7 +41,6 @@ public class BaseMenu : MonoBehaviour
     public UILabel labBlueKey;
     public UILabel labYellowKey;
     public UILabel labRedKey;
-    public UILabel labFloor;
 
     public AudioClip battleBGM;
 
@@ -121,10 +120,6 @@ public class BaseMenu : MonoBehaviour
         SetText(labBlueKey, userMgr.GetItemNumber(Def.LanYaoShi).ToString());
         SetText(labYellowKey, userMgr.GetItemNumber(Def.HuangYaoShi).ToString());
         SetText(labRedKey, userMgr.GetItemNumber(Def.HongYaoShi).ToString());
-        if (MapData.current != null)
-        {
-            SetText(labFloor, "F" + MapData.current.key);
-        }
     }
 
     static void SetText(UILabel label, string text)

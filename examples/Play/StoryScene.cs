@@ -73,7 +73,6 @@ public static class StoryScene
         baseMenu.labBlueKey = Ui.Label("labBlueKey", rolePanel);
         baseMenu.labYellowKey = Ui.Label("labYellowKey", rolePanel);
         baseMenu.labRedKey = Ui.Label("labRedKey", rolePanel);
-        baseMenu.labFloor = Ui.Label("labFloor", rolePanel);
         GameObject btnRole = Ui.Button("btnRole", goInMap);
         btnRole.transform.localPosition = new Vector3(700f, 200f, 0f);
         Ui.Label("labRoleMenu", btnRole).text = "Hero";

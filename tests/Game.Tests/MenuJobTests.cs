@@ -133,7 +133,7 @@ public class MenuJobTests
         // The user data is saved (the items save logs) before the first step.
         int click = output.IndexOf("> click btnXuzhang");
         Assert.True(output.IndexOf("[Log] False", click) < output.IndexOf("labProgress: 0/5"));
-        Assert.Contains("labFloor: ", shown[shown.Count - 1]);
+        Assert.Contains("labHp: ", shown[shown.Count - 1]);
     }
 
     [Fact]

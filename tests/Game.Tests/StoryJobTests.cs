@@ -83,7 +83,6 @@ public class StoryJobTests
         Assert.Contains("labAtk: 20", shown);
         Assert.Contains("labDef: 10", shown);
         Assert.Contains("labExp: 0/50", shown);
-        Assert.Contains("labFloor: F1", shown);
         // 11 x 8 tiles: UIWidget[0..10][0..7].
         Assert.Contains("[host] nothing clickable named UIWidget[11][0]", output);
         Assert.Contains("[host] nothing clickable named UIWidget[0][8]", output);
