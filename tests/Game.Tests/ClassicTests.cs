@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -20,12 +21,7 @@ using Xunit;
 public class ClassicTests
 {
     /// <summary>A first start, through the logo, the download and the cartoon, into classic mode.</summary>
-    static readonly string[] ToClassic =
-    {
-        "wait 4", "click btnDL", "wait 8",
-        "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon",
-        "wait 9", "click btnJDMS", "wait 10",
-    };
+    static readonly string[] ToClassic = PlayDriver.FirstStart.Concat(new[] { "click btnJDMS", "wait 10" }).ToArray();
 
     /// <summary>Plays classic mode from a fresh start, then the steps; returns all that was printed.</summary>
     static string Play(params object[] steps)
@@ -38,25 +34,9 @@ public class ClassicTests
     /// <summary>The lines ("name: text") the index-th `labels` printed; a negative index counts from the end.</summary>
     static List<string> Labels(string output, int index)
     {
-        List<List<string>> blocks = new List<List<string>>();
-        List<string> current = null;
-        foreach (string raw in output.Split('\n'))
-        {
-            string line = raw.TrimEnd('\r');
-            if (line.StartsWith("> "))
-            {
-                current = line == "> labels" ? new List<string>() : null;
-                if (current != null)
-                {
-                    blocks.Add(current);
-                }
-            }
-            else if (current != null && line.Length > 0 && !line.StartsWith("["))
-            {
-                current.Add(line);
-            }
-        }
-        return blocks[index < 0 ? blocks.Count + index : index];
+        List<string> blocks = PlayDriver.Labels(output);
+        string block = blocks[index < 0 ? blocks.Count + index : index];
+        return block.Split('\n').Where(line => line.Length > 0 && !line.StartsWith("[")).ToList();
     }
 
     /// <summary>The text of the first label of that name, or null.</summary>

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static PlayDriver;
 
 /// <summary>
 /// The jobs of the start, the menus, the role menu, the missions and the store stand-ins, played
@@ -11,33 +12,12 @@ using Xunit;
 /// </summary>
 public class MenuJobTests
 {
-    /// <summary>A first start up to the main menu: logo, download, the four cartoon panels, loading.</summary>
-    static readonly string[] FirstStart =
-    {
-        "wait 4", "click btnDL", "wait 5",
-        "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 4",
-    };
-
     /// <summary>A later start: the logo goes straight to the main menu.</summary>
     static readonly string[] NextStart = { "wait 6" };
 
     static string[] Then(string[] start, params string[] commands)
     {
         return start.Concat(commands).ToArray();
-    }
-
-    /// <summary>What each `labels` command printed, in order.</summary>
-    static List<string> Labels(string output)
-    {
-        List<string> shown = new List<string>();
-        foreach (string part in ("\n" + output).Split("\n> "))
-        {
-            if (part.StartsWith("labels\n"))
-            {
-                shown.Add(part.Substring("labels\n".Length));
-            }
-        }
-        return shown;
     }
 
     static string Save(string data, string file)

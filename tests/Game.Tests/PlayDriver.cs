@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
@@ -10,6 +11,27 @@ using UnityEngine;
 /// </summary>
 public static class PlayDriver
 {
+    /// <summary>A first start up to the main menu: logo, download, the four cartoon panels, loading.</summary>
+    public static readonly string[] FirstStart =
+    {
+        "wait 4", "click btnDL", "wait 5",
+        "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 4",
+    };
+
+    /// <summary>What each `labels` command printed, in order.</summary>
+    public static List<string> Labels(string output)
+    {
+        List<string> shown = new List<string>();
+        foreach (string part in ("\n" + output.Replace("\r\n", "\n")).Split("\n> "))
+        {
+            if (part.StartsWith("labels\n"))
+            {
+                shown.Add(part.Substring("labels\n".Length));
+            }
+        }
+        return shown;
+    }
+
     /// <summary>A fresh data folder: the game's first start.</summary>
     public static string NewDataDir()
     {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static PlayDriver;
 
 /// <summary>
 /// The story mode's jobs (issues 7 and 8, and the potion of issue 6), played through examples/Play
@@ -11,12 +12,7 @@ using Xunit;
 public class StoryJobTests
 {
     /// <summary>A first start up to the story map: logo, download, cartoon, main menu, btnXuzhang.</summary>
-    static readonly string[] ToStory =
-    {
-        "wait 4", "click btnDL", "wait 5",
-        "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 1", "click Cartoon", "wait 4",
-        "click btnXuzhang", "wait 6",
-    };
+    static readonly string[] ToStory = PlayDriver.FirstStart.Concat(new[] { "click btnXuzhang", "wait 6" }).ToArray();
 
     /// <summary>Up to the slime (its normal dialog shows): up the middle, then right along row 2.</summary>
     static readonly string[] ToSlime = { "click UIWidget[5][2]", "wait 1", "click UIWidget[8][2]", "wait 2" };
@@ -39,20 +35,6 @@ public class StoryJobTests
     static string[] Repeat(int times, IEnumerable<string> part)
     {
         return Enumerable.Repeat(part, times).SelectMany(p => p).ToArray();
-    }
-
-    /// <summary>What each `labels` command printed, in order.</summary>
-    static List<string> Labels(string output)
-    {
-        List<string> shown = new List<string>();
-        foreach (string part in ("\n" + output.Replace("\r\n", "\n")).Split("\n> "))
-        {
-            if (part.StartsWith("labels\n"))
-            {
-                shown.Add(part.Substring("labels\n".Length));
-            }
-        }
-        return shown;
     }
 
     static string Run(string data, params string[] commands)
