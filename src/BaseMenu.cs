@@ -30,6 +30,11 @@ public class BaseMenu : MonoBehaviour
     /// </summary>
     public List<GameObject> btns = new List<GameObject>();
 
+    // Map buttons: the hero's role menu and the way back to the main menu.
+    public GameObject btnRole;
+    public GameObject btnMainMenu;
+    public RoleMenu roleMenu;
+
     // Hero panel
     public UILabel labLv;
     public UILabel labHp;
@@ -62,6 +67,28 @@ public class BaseMenu : MonoBehaviour
 
     IEnumerator Start()
     {
+        // The map waits while the role menu is open; its back button (beside RoleMenu's own
+        // handler) gives the map back with the hero panel refreshed.
+        UIEventListener.Get(btnRole).onClick = (go) =>
+        {
+            MonoSingleton<GameController>.Instance.enabled = false;
+            SetBtnsActive(false);
+            UIMenu.current = roleMenu;
+            roleMenu.Open(true);
+        };
+        UIEventListener.Get(roleMenu.btnBack).onClick += (go) =>
+        {
+            UIMenu.current = null;
+            UpdateRolePanel();
+            SetBtnsActive(true);
+            MonoSingleton<GameController>.Instance.enabled = true;
+        };
+        UIEventListener.Get(btnMainMenu).onClick = (go) =>
+        {
+            MonoSingleton<GameController>.Instance.enabled = false;
+            LoadToMainMenu();
+        };
+
         // The map manager hands the role database to UserManager in its own Start.
         yield return null;
         while (MonoSingleton<UserManager>.Instance == null || MonoSingleton<UserManager>.Instance.roleMgr == null)

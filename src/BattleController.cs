@@ -201,6 +201,7 @@ public class BattleController : MonoSingleton<BattleController>
 	{
 		PowerButton.colorWeakness=0;
 		battleTurns=0;
+		buffSkill=null;
 
 		isBossBattle=monsterPf.isBoss;
 

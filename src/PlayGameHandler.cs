@@ -67,68 +67,68 @@ public class PlayGameHandler : MonoBehaviour {
                         Debug.Log("Successfully authenticated");
 
                         // 2020.08.26 (매번 로그인할때마다 저장된 성적 보고)
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_01")) {
-                            ReportProgress("ACHIEVEMENT_ID_01", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_1")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_1", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_02")) {
-                            ReportProgress("ACHIEVEMENT_ID_02", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_2")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_2", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_03")) {
-                            ReportProgress("ACHIEVEMENT_ID_03", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_3")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_3", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_04")) {
-                            ReportProgress("ACHIEVEMENT_ID_04", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_4")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_4", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_05")) {
-                            ReportProgress("ACHIEVEMENT_ID_05", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_5")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_5", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_06")) {
-                            ReportProgress("ACHIEVEMENT_ID_06", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_6")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_6", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_07")) {
-                            ReportProgress("ACHIEVEMENT_ID_07", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_BOSS_7")) {
+                            ReportProgress("ACHIEVEMENT_ID_BOSS_7", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_08")) {
-                            ReportProgress("ACHIEVEMENT_ID_08", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_10")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_10", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_09")) {
-                            ReportProgress("ACHIEVEMENT_ID_09", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_20")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_20", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_10")) {
-                            ReportProgress("ACHIEVEMENT_ID_10", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_50")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_50", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_11")) {
-                            ReportProgress("ACHIEVEMENT_ID_11", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_80")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_80", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_12")) {
-                            ReportProgress("ACHIEVEMENT_ID_12", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_100")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_100", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_13")) {
-                            ReportProgress("ACHIEVEMENT_ID_13", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_KILL_150")) {
+                            ReportProgress("ACHIEVEMENT_ID_KILL_150", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_14")) {
-                            ReportProgress("ACHIEVEMENT_ID_14", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_5")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_5", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_15")) {
-                            ReportProgress("ACHIEVEMENT_ID_15", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_10")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_10", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_16")) {
-                            ReportProgress("ACHIEVEMENT_ID_16", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_20")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_20", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_17")) {
-                            ReportProgress("ACHIEVEMENT_ID_17", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_50")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_50", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_18")) {
-                            ReportProgress("ACHIEVEMENT_ID_18", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_70")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_70", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_19")) {
-                            ReportProgress("ACHIEVEMENT_ID_19", 100);
+                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_100")) {
+                            ReportProgress("ACHIEVEMENT_ID_LEVEL_100", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_20")) {
-                            ReportProgress("ACHIEVEMENT_ID_20", 100);
+                        if(PlayerPrefs.HasKey("YOUR_ACHIEVEMENT_ID_STAGE2")) {
+                            ReportProgress("YOUR_ACHIEVEMENT_ID_STAGE2", 100);
                         }
-                        if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_21")) {
-                            ReportProgress("ACHIEVEMENT_ID_21", 100);
+                        if(PlayerPrefs.HasKey("YOUR_ACHIEVEMENT_ID_STAGE3")) {
+                            ReportProgress("YOUR_ACHIEVEMENT_ID_STAGE3", 100);
                         }
                         if(PlayerPrefs.HasKey("ACHIEVEMENT_ID_22")) {
                             ReportProgress("ACHIEVEMENT_ID_22", 100);

@@ -10,7 +10,7 @@ using UnityEngine;
 /// sprite, textures and clips are named placeholders. The helpers are public so other scenes and
 /// bundles (the classic mode) can reuse the same content, and the map both map scenes hold.
 /// Ids follow the shared table: items 1-3 keys, 5/6/7 potions, 8/9 gems, 25 shoe, 32 book,
-/// 1100 cross, 1002 EXPx2, 2004 GLODx2; doors 1-3 (= key id); monsters 1 slime, 2 bat, 3 boss1,
+/// 1100 cross, 1002 EXPx2, 2004 GLODx2; doors 1-3 (= key id); monsters 1 slime, 2 bat, 3 mingbing3,
 /// 4 huolong; NPC 1; event 1 (battle trigger).
 /// </summary>
 public static class Content
@@ -133,11 +133,10 @@ public static class Content
 
         uMgr.roleMgr = AddHeroRoles(root);
         uMgr.equipMgr = AddEquipment(root);
-        uMgr.equipMgr.Hash();
         uMgr.missionMgr = AddMissions(root);
     }
 
-    /// <summary>The 8 map parts: 0 the story prologue (boss "boss1"), 7 the classic tower.</summary>
+    /// <summary>The 8 map parts: 0 the story prologue (boss "mingbing3"), 7 the classic tower.</summary>
     public static List<MapPart> MapParts()
     {
         List<MapPart> parts = new List<MapPart>();
@@ -150,7 +149,7 @@ public static class Content
             part.activeCould = true;
             parts.Add(part);
         }
-        parts[0].bossName = "boss1";
+        parts[0].bossName = "mingbing3";
         parts[7].bossName = "huolong";
         return parts;
     }
@@ -364,7 +363,7 @@ public static class Content
         slime.normalDialogId = 1;
         MonsterProfile bat = Monster(mgr.gameObject, 2, "bat", false);
         bat.battleDialogs.badEnd = 2;
-        MonsterProfile boss = Monster(mgr.gameObject, 3, "boss1", true);
+        MonsterProfile boss = Monster(mgr.gameObject, 3, "mingbing3", true);
         boss.battleDialogs.begin = 5;
         boss.battleDialogs.happyEnd = 6;
         Monster(mgr.gameObject, 4, "huolong", true);
@@ -423,7 +422,7 @@ public static class Content
 
     /// <summary>
     /// The dialogs of the story map: 1 slime (normal), 2 bat's bad end (story), 3/4 the NPC's story
-    /// and normal dialogs, 5/6 boss1's begin and happy end (story). A story dialog has a
+    /// and normal dialogs, 5/6 mingbing3's begin and happy end (story). A story dialog has a
     /// missionKey, the userPrefs flag that marks it as played.
     /// </summary>
     public static GameObject AddDialogs(GameObject parent)
@@ -433,8 +432,8 @@ public static class Content
         Dialog(root, 2, "batBadEnd", "Bat", "Too slow, hero. Come back stronger.");
         Dialog(root, 3, "npcStory", "Old Man", "The master of this place waits upstairs.", "Old Man", "Doors open with a key of their colour.");
         Dialog(root, 4, "", "Old Man", "Good luck, hero.");
-        Dialog(root, 5, "boss1Begin", "Boss", "So you made it this far. This is where it ends!");
-        Dialog(root, 6, "boss1HappyEnd", "Boss", "Impossible... how could I lose?");
+        Dialog(root, 5, "mingbing3Begin", "Boss", "So you made it this far. This is where it ends!");
+        Dialog(root, 6, "mingbing3HappyEnd", "Boss", "Impossible... how could I lose?");
         return root;
     }
 
@@ -524,14 +523,14 @@ public static class Content
 
     /// <summary>
     /// The monsters' database (one row: stats, exp and gold rewards): slime, bat, the story boss
-    /// boss1 and the classic boss huolong; the bosses use their skill every 3rd turn.
+    /// mingbing3 and the classic boss huolong; the bosses use their skill every 3rd turn.
     /// </summary>
     public static RoleManager AddMonsterRoles(GameObject parent)
     {
         RoleManager mgr = Ui.Add<RoleManager>("monsters", parent);
         MonsterRole(mgr.gameObject, "slime", "史莱姆", 50, 15, 2, 1, 20, 10);
         MonsterRole(mgr.gameObject, "bat", "蝙蝠", 80, 60, 5, 3, 40, 20);
-        BossSkill(MonsterRole(mgr.gameObject, "boss1", "骷髅王", 90, 25, 5, 5, 100, 100), "zhongji", 5);
+        BossSkill(MonsterRole(mgr.gameObject, "mingbing3", "骷髅王", 90, 25, 5, 5, 100, 100), "zhongji", 5);
         BossSkill(MonsterRole(mgr.gameObject, "huolong", "火龙", 400, 80, 30, 10, 500, 500), "huoyan", 20);
         return mgr;
     }
@@ -600,6 +599,8 @@ public static class Content
 
         NormalMission a1 = Mission(mgr.gameObject, 101, NormalMission.Type.DataKey, Def.KillMonster, 1, AwardType.Glod, 50, "Defeat a monster");
         NormalMission a2 = Mission(mgr.gameObject, 102, NormalMission.Type.DataKey, Def.UseSkillTimes, 1, AwardType.Diamond, 2, "Use a skill");
+        a1.dataId = "ACHIEVEMENT_ID_22";
+        a2.dataId = "ACHIEVEMENT_ID_23";
         a1.next = a2;
         a1.state = global::Mission.UnLocked;
         mgr.achievementMissions.Add(a1);
@@ -635,7 +636,7 @@ public static class Content
     {
         RolePrefabs rp = Ui.Add<RolePrefabs>("roleInRoom", parent);
         AddPrefab(rp, "zhanshi", BattlePrefab("zhanshi", true, new[] { "skill_chongji", "skill_tiebi" }, new[] { true, false }));
-        AddPrefab(rp, "cike", BattlePrefab("cike", true, new[] { "skill_lianji" }, new[] { true }));
+        AddPrefab(rp, "cike", BattlePrefab("cike", true, new[] { "skill_lianji" }, new[] { true }, new[] { 2 }));
         AddPrefab(rp, "mofashi", BattlePrefab("mofashi", false, new[] { "skill_huoqiu" }, new[] { false }));
         return rp;
     }
@@ -652,7 +653,7 @@ public static class Content
             AddPrefab(rp, "slime", BattlePrefab("slime", true, new string[0], new bool[0]));
             AddPrefab(rp, "bat", BattlePrefab("bat", true, new string[0], new bool[0]));
         }
-        AddPrefab(rp, "boss1", BattlePrefab("boss1", true, new[] { "skill_zhongji" }, new[] { false }));
+        AddPrefab(rp, "mingbing3", BattlePrefab("mingbing3", true, new[] { "skill_zhongji" }, new[] { false }));
         AddPrefab(rp, "huolong", BattlePrefab("huolong", false, new[] { "skill_huoyan" }, new[] { false }));
         return rp;
     }
@@ -667,11 +668,11 @@ public static class Content
 
     /// <summary>
     /// A role's battle prefab: RoleAnimInRoom over a Spine skeleton (with a renderer) holding
-    /// "idle", "attack" (a "combo" event) and one animation per skill (a "combo" and a "fxSound"
-    /// event), plus the pivots BattleController looks for: pos_hudtext, pos_movetarget and the
+    /// "idle", "attack" (a "combo" event) and one animation per skill (a "fxSound" event and one
+    /// "combo" event per attack turn, skillTurns, 1 where not given), plus the pivots BattleController looks for: pos_hudtext, pos_movetarget and the
     /// hidden buff_token.
     /// </summary>
-    public static GameObject BattlePrefab(string key, bool moveForward, string[] skillAnims, bool[] skillMoveForward)
+    public static GameObject BattlePrefab(string key, bool moveForward, string[] skillAnims, bool[] skillMoveForward, int[] skillTurns = null)
     {
         GameObject p = EngineHost.NewPrefab(key);
         p.layer = Ui.Layer;
@@ -689,9 +690,12 @@ public static class Content
             new Spine.Event(combo, 0.3f, null)));
         for (int i = 0; i < skillAnims.Length; i++)
         {
-            sa.animations.Add(new Spine.Animation(skillAnims[i], 0.8f,
-                new Spine.Event(fxSound, 0.2f, "jineng_fx"),
-                new Spine.Event(combo, 0.5f, null)));
+            Spine.Animation skill = new Spine.Animation(skillAnims[i], 0.8f, new Spine.Event(fxSound, 0.2f, "jineng_fx"));
+            for (int t = 0; t < (skillTurns == null ? 1 : skillTurns[i]); t++)
+            {
+                skill.Events.Add(new Spine.Event(combo, 0.5f + 0.15f * t, null));
+            }
+            sa.animations.Add(skill);
             SkillAnim s = new SkillAnim();
             s.animName = skillAnims[i];
             s.moveForward = skillMoveForward[i];

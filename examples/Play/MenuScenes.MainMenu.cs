@@ -24,7 +24,7 @@ public static partial class MenuScenes
         CloudInMainMenu cloud = clouds.AddComponent<CloudInMainMenu>();
         cloud.front = Ui.Sprite("cloudFront", clouds).transform;
         cloud.back = Ui.Sprite("cloudBack", clouds).transform;
-        cloud.back.localPosition = new Vector3(2536f, 0f, 0f);
+        cloud.back.localPosition = new Vector3(-2536f, 0f, 0f);
 
         GameObject go = Ui.Go("MainMenu", uiRoot);
         MainMenu menu = go.AddComponent<MainMenu>();

@@ -11,20 +11,6 @@ using UnityEngine;
 /// </summary>
 public static class StoryScene
 {
-    /// <summary>
-    /// Glue the editor would hold as a button's click event: runs onClick when the button is clicked,
-    /// beside whatever UIEventListener the button has.
-    /// </summary>
-    public class ClickRelay : MonoBehaviour
-    {
-        public System.Action onClick;
-
-        void OnClick()
-        {
-            if (onClick != null) onClick();
-        }
-    }
-
     public static void Build()
     {
         GameObject uiRoot = Ui.Root(true);
@@ -81,6 +67,8 @@ public static class StoryScene
         Ui.Label("labMainMenu", btnMainMenu).text = "Main Menu";
         baseMenu.btns.Add(btnRole);
         baseMenu.btns.Add(btnMainMenu);
+        baseMenu.btnRole = btnRole;
+        baseMenu.btnMainMenu = btnMainMenu;
 
         GameObject tips = Ui.Go("tips", baseGo);
         tips.transform.localPosition = new Vector3(0f, 0f, -200f);
@@ -170,26 +158,7 @@ public static class StoryScene
         // ---- role menu, opened from the HUD (it refuses role switches in this scene) ----------------
         GameObject menuRoot = Ui.Go("menus", uiRoot);
         menuRoot.transform.localPosition = new Vector3(0f, 0f, -400f);
-        RoleMenu roleMenu = MenuScenes.BuildRoleMenu(menuRoot);
-        UIEventListener.Get(btnRole).onClick = (go) =>
-        {
-            gc.enabled = false;
-            baseMenu.SetBtnsActive(false);
-            UIMenu.current = roleMenu;
-            roleMenu.Open(true);
-        };
-        roleMenu.btnBack.AddComponent<ClickRelay>().onClick = () =>
-        {
-            UIMenu.current = null;
-            baseMenu.UpdateRolePanel();
-            baseMenu.SetBtnsActive(true);
-            gc.enabled = true;
-        };
-        UIEventListener.Get(btnMainMenu).onClick = (go) =>
-        {
-            gc.enabled = false;
-            baseMenu.LoadToMainMenu();
-        };
+        baseMenu.roleMenu = MenuScenes.BuildRoleMenu(menuRoot);
     }
 
     static T Tip<T>(string name, GameObject parent) where T : GenericTip

@@ -168,7 +168,10 @@ namespace UnityEngine
             return op;
         }
 
-        /// <summary>Sends OnApplicationQuit to the scene's components, then sets EngineHost.quit.</summary>
+        /// <summary>
+        /// Sends OnApplicationQuit to the scene's components, sets EngineHost.quit, then takes every
+        /// object down (OnDisable, OnDestroy): the scene's first, then those kept across scenes.
+        /// </summary>
         public static void Quit()
         {
             if (EngineHost.quit) return;
@@ -179,6 +182,9 @@ namespace UnityEngine
                     if (m != null && c.m_Awoken && !c.m_Destroyed) EngineHost.Call(c, m, null);
                 }
             EngineHost.quit = true;
+            foreach (var kept in new[] { false, true })
+                foreach (var go in EngineHost.SceneObjects())
+                    if (go.transform.m_Parent == null && go.m_DontDestroy == kept) EngineHost.DestroyNow(go);
         }
 
         public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }

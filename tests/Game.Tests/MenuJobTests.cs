@@ -397,10 +397,9 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void LeaderboardSignsInResendsKeptAchievementsReportsScoresAndShows()
+    public void LeaderboardSignsInReportsScoresShowsAndResendsKeptAchievementsAtTheNextSignIn()
     {
         string data = PlayDriver.NewDataDir();
-        File.WriteAllText(Path.Combine(data, "playerprefs.json"), "{\"ACHIEVEMENT_ID_03\": 1}");
         string output = PlayDriver.Run(data, Then(FirstStart, "click btnGameCenter", "click btnGameCenter",
             "click btnCharacter", "click btnRight", "click btnShangChang", "click GenericTip/btnAccept", "wait 0.5",
             "click RoleMenu/btnBack", "click btnStage"));
@@ -410,7 +409,7 @@ public class MenuJobTests
         int second = output.IndexOf("> click btnGameCenter", first + 1);
         string signIn = output.Substring(first, second - first);
         Assert.Contains("[Log] Successfully authenticated", signIn);
-        Assert.Contains("[Log] *** Start ReportProgress", signIn);
+        Assert.DoesNotContain("[Log] *** Start ReportProgress", signIn);
         Assert.Equal(3, signIn.Split('\n').Count(s => s == "[Log] ****Start ReportScore"));
         Assert.Contains("[leaderboard] LEADERBOARD_ID_HP 0", signIn);
         string again = output.Substring(second, output.IndexOf("> click btnCharacter") - second);
@@ -419,6 +418,25 @@ public class MenuJobTests
         // A second hero opens the second stage: reported while signed in and kept.
         Assert.Contains("[Log] *** Start ReportProgress", output.Substring(output.IndexOf("> click btnStage")));
         Assert.Contains("\"YOUR_ACHIEVEMENT_ID_STAGE2\": 1", Prefs(data));
+
+        // The next sign-in sends the kept achievement again.
+        output = PlayDriver.Run(data, Then(NextStart, "click btnGameCenter"));
+        Assert.Contains("[Log] *** Start ReportProgress", output.Substring(output.IndexOf("[Log] Successfully authenticated")));
+    }
+
+    [Fact]
+    public void ClosingTheGameSavesTheMapAndTheRunInBothModes()
+    {
+        string data = PlayDriver.NewDataDir();
+        PlayDriver.Run(data, Then(FirstStart, "click btnXuzhang", "wait 6", "click UIWidget[3][0]", "wait 2"));
+        string shown = Labels(PlayDriver.Run(data, Then(NextStart, "click btnXuzhang", "wait 6", "labels")))[0];
+        Assert.Contains("labBlueKey: 1", shown);
+        Assert.DoesNotContain("labItem: Blue Key on UIWidget[3][0]", shown);
+
+        PlayDriver.Run(data, Then(NextStart, "click btnJDMS", "wait 10", "click UIWidget[5][1]", "wait 2"));
+        shown = Labels(PlayDriver.Run(data, Then(NextStart, "click btnJDMS", "wait 10", "labels")))[0];
+        Assert.Contains("labBlueKey: 1", shown);
+        Assert.DoesNotContain("labItem: Blue Key on UIWidget[5][1]", shown);
     }
 
     [Fact]

@@ -189,7 +189,7 @@ public class StoryJobTests
         Assert.Contains("labHero: zhanshi on UIWidget[10][0]", shown[0]);
         Assert.Contains("labRole: slime", shown[0]);
         Assert.Contains("labHero: zhanshi on UIWidget[1][0], facing Right, Idle", shown[1]);
-        Assert.Contains("labRole: boss1 on UIWidget[5][7]", shown[1]);
+        Assert.Contains("labRole: mingbing3 on UIWidget[5][7]", shown[1]);
         Assert.Contains("labItem: EXP x2 on UIWidget[1][7]", shown[1]);
         Assert.DoesNotContain("labRole: slime", shown[1]);
         // And back, facing away from floor 1's entrance.
@@ -367,6 +367,38 @@ public class StoryJobTests
     }
 
     [Fact]
+    public void ABuffStillRunningWhenAFightIsWonIsGoneInTheNextFight()
+    {
+        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
+        {
+            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
+        }, Repeat(2, GreenHit), new[] { "click UISkillButton[1]/goBtn", "wait 3.5" }, GreenHit, new[]
+        {
+            "wait 2", "click WinerTip/btnAccept", "wait 2", "click UIWidget[10][1]", "wait 2", "click UIWidget[10][2]", "wait 1",
+            "click btnAccept", "wait 1.5",
+        }, Repeat(2, GreenHit)));
+        List<string> hits = output.Replace("\r\n", "\n").Split('\n').Where(l => l.StartsWith("[hud] -")).ToList();
+
+        // The bat fight: hero 20 - 5, the bat 60 - 10, as without the buff.
+        Assert.Equal(new[] { "[hud] -15", "[hud] -50", "[hud] -15", "[hud] -50" }, hits.Skip(hits.Count - 4));
+    }
+
+    [Fact]
+    public void ADoubleHitSkillShowsANumberForEachHit()
+    {
+        string output = Run(PlayDriver.NewDataDir(), Play(PlayDriver.FirstStart, new[]
+        {
+            "click btnCharacter", "click btnRight", "click btnShangChang", "click GenericTip/btnAccept", "wait 0.5",
+            "click RoleMenu/btnBack", "click btnXuzhang", "wait 6",
+        }, ToBatFight, Repeat(2, GreenHit), new[] { "click UISkillButton[0]/goBtn", "wait 3.5", "labels" }));
+        List<string> hits = output.Replace("\r\n", "\n").Split('\n').Where(l => l.StartsWith("[hud] -")).ToList();
+
+        // cike's lianji: two hits of 3 + 24 - 5.
+        Assert.Equal(new[] { "[hud] -22", "[hud] -22" }, hits.Skip(4));
+        Assert.Contains("labMonsterHp: 0/80", Labels(output)[0]);
+    }
+
+    [Fact]
     public void WinningCountsTheRewardsRemovesTheMonsterAndCountsTheKill()
     {
         string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
@@ -433,7 +465,8 @@ public class StoryJobTests
     [Fact]
     public void KillingTheBossClearsTheStageWithDoubledRewardsAndOpensTheStageMenu()
     {
-        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, new[]
+        string data = PlayDriver.NewDataDir();
+        string output = Run(data, Play(ToStory, new[]
         {
             // Floor 2: the EXP x2 and Gold x2 first, then the boss.
             "click UIWidget[10][0]", "wait 3", "click UIWidget[1][7]", "wait 5", "click UIWidget[9][7]", "wait 4",
@@ -452,6 +485,7 @@ public class StoryJobTests
         Assert.Contains("labDialog: Boss: | Impossible... how could I lose?", shown[1]);
         Assert.Contains("labTitle: Stages", shown[2]);
         Assert.Contains("labGlod: 700", shown[2]);
+        Assert.Contains("\"ACHIEVEMENT_ID_BOSS_1\": 1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
     }
 
     // ---------------------------------------------------------------------------- issue 6, job 5
