@@ -669,8 +669,8 @@ public static class Content
     /// <summary>
     /// A role's battle prefab: RoleAnimInRoom over a Spine skeleton (with a renderer) holding
     /// "idle", "attack" (a "combo" event) and one animation per skill (a "fxSound" event and one
-    /// "combo" event per attack turn, skillTurns, 1 where not given), plus the pivots BattleController looks for: pos_hudtext, pos_movetarget and the
-    /// hidden buff_token.
+    /// "combo" event per attack turn, skillTurns, 1 where not given), plus the pivots
+    /// BattleController looks for: pos_hudtext, pos_movetarget and the hidden buff_token.
     /// </summary>
     public static GameObject BattlePrefab(string key, bool moveForward, string[] skillAnims, bool[] skillMoveForward, int[] skillTurns = null)
     {

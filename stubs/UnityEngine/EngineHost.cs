@@ -195,17 +195,23 @@ namespace UnityEngine
             }
             else
             {
-                foreach (var go in objects.ToArray())
-                {
-                    if (go.m_Destroyed || go.transform.m_Parent != null || go.m_PrefabRoot || go.m_DontDestroy) continue;
-                    DestroyNow(go);
-                }
+                DestroyRoots(false);
                 loadedLevelName = name;
                 buildDepth++;
                 try { Build(build); }
                 finally { buildDepth--; }
             }
             if (op != null) { op.m_Progress = 1f; op.m_Done = true; }
+        }
+
+        /// <summary>Destroys the scene's root objects that are (kept) or are not kept across scenes.</summary>
+        internal static void DestroyRoots(bool kept)
+        {
+            foreach (var go in objects.ToArray())
+            {
+                if (go.m_Destroyed || go.transform.m_Parent != null || go.m_PrefabRoot || go.m_DontDestroy != kept) continue;
+                DestroyNow(go);
+            }
         }
 
         internal static void QueueDestroy(Object obj, float delay)

@@ -182,9 +182,8 @@ namespace UnityEngine
                     if (m != null && c.m_Awoken && !c.m_Destroyed) EngineHost.Call(c, m, null);
                 }
             EngineHost.quit = true;
-            foreach (var kept in new[] { false, true })
-                foreach (var go in EngineHost.SceneObjects())
-                    if (go.transform.m_Parent == null && go.m_DontDestroy == kept) EngineHost.DestroyNow(go);
+            EngineHost.DestroyRoots(false);
+            EngineHost.DestroyRoots(true);
         }
 
         public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }
