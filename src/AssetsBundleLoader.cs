@@ -29,6 +29,7 @@ public class AssetsBundleLoader : MonoBehaviour
 		Debug.Log (go);
 		// 第一个参数表示资源包摧毁时候，其内部资源是否跟着一起摧毁
 		assetbundle.Unload (false);
+		www.Dispose ();
 	}
 
 }

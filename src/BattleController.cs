@@ -385,9 +385,8 @@ public class BattleController : MonoSingleton<BattleController>
 			}
 
 			// A boss uses its auto skill only on turns where battleTurns is a positive multiple of
-			// bossAutoSkill.val. With val 3, that is turns 3, 6 and 9. The val>0 test comes after
-			// the modulo, so a val of 0 would divide by zero before the test can help.
-			if(bossAutoSkill!=null && battleTurns>0 && (battleTurns%bossAutoSkill.val==0) && bossAutoSkill.val>0)
+			// bossAutoSkill.val. With val 3, that is turns 3, 6 and 9; a val of 0 never uses it.
+			if(bossAutoSkill!=null && battleTurns>0 && bossAutoSkill.val>0 && (battleTurns%bossAutoSkill.val==0))
 			{
 				applySkillIndex=0;
 			}
@@ -732,7 +731,7 @@ public class BattleController : MonoSingleton<BattleController>
 			{
 				iTween.MoveTo(rightGo,iTween.Hash(
 					"time",0.25f,
-					"position",rightLocation.position,
+					"position",isBossBattle?rightLocationBoss.position:rightLocation.position,
 					"easeType",iTween.EaseType.linear,
 					"oncomplete","End",
 					"oncompletetarget",gameObject));

@@ -105,10 +105,12 @@ public class BattleController2 : MonoBehaviour {
             monsterGo = null;
             bm2.Open( false );
             if ( monsterNd != null ) {
-                // Indexing throws if the node has no entry in activeMonsterGo.
-                GameObject go = GlobalManager.mapMgr.activeMonsterGo[monsterNd];
-                GlobalManager.mapMgr.activeMonsterGo.Remove( monsterNd );
-                Destroy( go );
+                // A node with no entry in activeMonsterGo has no map object to remove.
+                GameObject go;
+                if ( GlobalManager.mapMgr.activeMonsterGo.TryGetValue( monsterNd, out go ) ) {
+                    GlobalManager.mapMgr.activeMonsterGo.Remove( monsterNd );
+                    Destroy( go );
+                }
 
                 int hashId = monsterNd.hashId;
                 // The node's ids are cleared before the death events run, so those events see the

@@ -44,7 +44,9 @@ public class GameController : MonoSingleton<GameController> {
         // null, nothing else can save this map.
         if (GlobalManager.mapMgr != null) {
             GlobalManager.mapMgr.mapDatas.Clear();
-            GlobalManager.mapMgr.mapDataInfo.Release();
+            if (GlobalManager.mapMgr.mapDataInfo != null) {
+                GlobalManager.mapMgr.mapDataInfo.Release();
+            }
             GlobalManager.mapMgr.mapDataInfo = null;
         }
     }

@@ -147,10 +147,10 @@ public class MapManager : MonoBehaviour
 			Application.Quit ();
 		}
 
-		// GetInstance can return null only on the first check; the loop keeps the coroutine alive,
-		// frame by frame, until a GlobalManager exists.
+		// The loop keeps the coroutine alive, frame by frame, until a GlobalManager exists.
 		while (gMgr == null) {
 			yield return 1;
+			gMgr = MonoSingleton<GlobalManager>.Instance;
 		}
 
 		if (equipmentMgr != null) {
@@ -416,7 +416,7 @@ public class MapManager : MonoBehaviour
 	/// <summary>
 	/// Finds the start tile: among the type 5 entrances of the current map, the one whose target
 	/// map comes earliest in mapDataList, then its first free neighbour (typeId 0), checked up,
-	/// down, left, right. Returns null if no neighbour is free.
+	/// down, left, right. Returns null if there is no entrance or no neighbour is free.
 	/// </summary>
 	public NodeData GetBornNode()
 	{
@@ -428,14 +428,19 @@ public class MapManager : MonoBehaviour
 				entranceNode = MapData.current.nodeDatas[i, j];
 				if (entranceNode.typeId == 5) {
 					// IndexOf gives -1 when the entrance leads to no known map, and -1 wins the
-					// Min below.
+					// Min below. Of two entrances to the same map, the first found is kept.
 					int tmp = mapDataInfo.mapDataList.IndexOf(GetToMapByEntrance(entranceNode));
 					mapIndexList.Add (tmp);
-					indexNodeDict.Add(tmp, entranceNode);
+					if (!indexNodeDict.ContainsKey(tmp)) {
+						indexNodeDict.Add(tmp, entranceNode);
+					}
 				}
 			}
 		}
 
+		if (indexNodeDict.Count == 0) {
+			return null;
+		}
 		entranceNode = indexNodeDict[Mathf.Min (mapIndexList.ToArray ())];
 
 		NodeData[] n = new NodeData[4];
@@ -793,8 +798,11 @@ public class MapManager : MonoBehaviour
 					ApplyScaleSize(4, go.GetComponentsInChildren<UISprite>()); 
 				}
 				// Each NodeData can own at most one spawned object per dictionary; Add throws on a
-				// repeat. These lookups are cleared at the start of every SwitchToMap.
-				dictItem.Add(nd, go);
+				// repeat. These lookups are cleared at the start of every SwitchToMap. A DengZhu
+				// (type 9) has no lookup: pnlDengzhu holds it.
+				if (dictItem != null) {
+					dictItem.Add(nd, go);
+				}
 			}
 		}
 

@@ -256,7 +256,7 @@ public class MoveController : MonoBehaviour
             {
                 StopMove();
                 isOk = true;
-                checkFailed(from,to);
+                if (checkFailed != null) checkFailed(from,to);
             }
             else if(toNextBegin != null)
             {

@@ -61,9 +61,9 @@ public class PowerButton : MonoBehaviour
 				
 //				for updating Completion Values while figthting
 				bar.UpdatePowerBar(from, to);
-				
-				powerUp = 0;
 			}
+			
+			powerUp = 0;
 		}
 		
 		Destroy(gameObject);

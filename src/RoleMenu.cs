@@ -662,12 +662,12 @@ public class RoleMenu : UIMenu {
         StringPairInt putInBag = null;
         bool cancel = false;
         EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(uniqueString.key);
-        // An Unknown type does nothing but log a warning. The menu is not resumed, so input stays
-        // paused after the tip closes.
+        // An Unknown type does nothing but log a warning and resume the menu.
         switch (eqProfile.equipmentType) {
             case EquipmentType.Unknown:
                 cancel = true;
                 Debug.LogWarning(string.Format("Key = {0}, Type = {1}", uniqueString.key, eqProfile.equipmentType));
+                OnResume();
                 break;
             case EquipmentType.Head:
                 putInBag = userMgr.GetHead(previewIndex);

@@ -105,10 +105,12 @@ public class UILoading : MonoBehaviour
                     labProgress.text = "1/5";
 
                     var bundle = www.assetBundle;
-                    // This loop never ends if the bundle fails to load, because it does not retry.
-                    while(bundle == null)
+                    // A bundle that fails to load stops the game, as missing map data does.
+                    if(bundle == null)
                     {
-                        yield return 1;
+                        Debug.LogWarning("Can Not Load " + prefab);
+                        Application.Quit();
+                        yield break;
                     }
                     var request = bundle.LoadAsync(prefab, typeof(LoadToPlay));
                     while (request.progress < 0.9f)
@@ -166,9 +168,11 @@ public class UILoading : MonoBehaviour
                     labProgress.text = "3/5";
 
                     bundle = www.assetBundle;
-                    while(bundle == null)
+                    if(bundle == null)
                     {
-                        yield return 1;
+                        Debug.LogWarning("Can Not Load " + prefab);
+                        Application.Quit();
+                        yield break;
                     }
                     request = bundle.LoadAsync(prefab, typeof(GameObject));
                     while (request.progress < 0.9f)
@@ -199,6 +203,11 @@ public class UILoading : MonoBehaviour
             case SceneType.GameEnd:
                 loadSceneName = "End";
                 break;
+        }
+        // Logo and Loading name no scene to load here.
+        if (string.IsNullOrEmpty(loadSceneName))
+        {
+            yield break;
         }
         // Activation is held back, so progress stops at 0.9 until allowSceneActivation is set
         // true.

@@ -208,6 +208,7 @@ public class UserManager : MonoSingleton<UserManager>
         // Clamped to 0..999999, so spending more than is held leaves 0 instead of going negative,
         // and the listener fires even when the clamp leaves the value unchanged.
         profile.diamond = Mathf.Clamp(profile.diamond + diamondUp, 0, 999999);
+        diamondMD5Hash = chkDiamondMD5Hash;
 
         if (onUpdateDiamond != null)
         {
@@ -229,6 +230,7 @@ public class UserManager : MonoSingleton<UserManager>
 
         // Same 0..999999 clamp as diamonds; for example, 999990 + 50 stores 999999.
         profile.glod = Mathf.Clamp(profile.glod + glodUp, 0, 999999);
+        glodMD5Hash = chkGlodMD5Hash;
 
         if (onUpdateGlod != null)
         {
@@ -763,12 +765,11 @@ public class UserManager : MonoSingleton<UserManager>
         roleProfile.defence = defence;
 
         #region 算上宝石
-        // The blue gem bonus is written to the profile after defence is stored, so the returned
-        // value excludes it while the stored one includes it.
+        // Each blue gem adds 3 defence.
         roleProfile.defence += roleProfile.blue * 3;
         #endregion
 
-        return defence;
+        return roleProfile.defence;
     }
 
     /// <summary>
@@ -1290,7 +1291,7 @@ public class UserManager : MonoSingleton<UserManager>
 
         #region 作弊修复相关
         // Snapshots the hashes of gold and diamonds as loaded. CheckGlod and CheckDiamond compare
-        // against these, and UpdateGlod and UpdateDiamond do not refresh them.
+        // against these, and UpdateGlod and UpdateDiamond refresh them.
         glodMD5Hash = chkGlodMD5Hash;
         diamondMD5Hash = chkDiamondMD5Hash;
         #endregion

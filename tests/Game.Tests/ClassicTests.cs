@@ -113,6 +113,24 @@ public class ClassicTests
     }
 
     [Fact]
+    public void Job1_ASavedFloorWithAStatueIsDrawnWhole()
+    {
+        // A later start reads the saved map, here with a DengZhu statue (type 9) at (9,4).
+        string data = PlayDriver.NewDataDir();
+        PlayDriver.Run(data, PlayDriver.FirstStart);
+        MapDataInfo map = null;
+        Assert.True(SaveOrLoad.Load("jingdianban", true, ref map));
+        map.mapDataList[0].nodeDatas[9, 4].typeId = 9;
+        map.mapDataList[0].nodeDatas[9, 4].hashId = 1;
+        SaveOrLoad.Save(Path.Combine(data, "Save/jingdianban.unity3d"), map);
+
+        List<string> l = Labels(PlayDriver.Run(data, "wait 6", "click btnJDMS", "wait 10", "labels"), -1);
+
+        Assert.Equal("zhanshi on UIWidget[5][0]", HeroTile(l));
+        Assert.True(Shows(l, "labRole: bat on UIWidget[9][5]"));
+    }
+
+    [Fact]
     public void Job2_Walking_FollowsClicksAndIgnoresThemWhileAMenuAFightOrAFloorChangeRuns()
     {
         string output = Play(

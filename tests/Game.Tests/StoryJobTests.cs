@@ -466,16 +466,25 @@ public class StoryJobTests
     public void KillingTheBossClearsTheStageWithDoubledRewardsAndOpensTheStageMenu()
     {
         string data = PlayDriver.NewDataDir();
-        string output = Run(data, Play(ToStory, new[]
+        // After its attack, the boss is back where it stood.
+        UnityEngine.Transform boss = null;
+        System.Action bossStands = () =>
+        {
+            boss = BattleController.Instance.rightLocationBoss;
+            Assert.Equal(boss.position, boss.GetChild(0).position);
+        };
+        string output = PlayDriver.RunHere(data, Play(ToStory, new[]
         {
             // Floor 2: the EXP x2 and Gold x2 first, then the boss.
             "click UIWidget[10][0]", "wait 3", "click UIWidget[1][7]", "wait 5", "click UIWidget[9][7]", "wait 4",
             "click UIWidget[5][6]", "wait 3", "click UIWidget[5][7]", "wait 1", "click btnNext", "wait 1",
             "click btnAccept", "wait 1.5",
-        }, Repeat(6, GreenHit), new[]
+        }, GreenHit).Cast<object>().Append(bossStands).Concat(Play(Repeat(5, GreenHit), new[]
         {
             "wait 2", "labels", "click WinerTip/btnAccept", "wait 2", "labels", "click btnNext", "wait 6", "labels",
-        }));
+            // Power clicked while the bar was full is not carried into the next scene's fights.
+            "click StageMenu/btnBack", "wait 1", "click btnXuzhang", "wait 6",
+        }, ToSlime, new[] { "click btnNext", "wait 1", "click btnAccept", "wait 1.5" }, GreenHit, new[] { "labels" })).ToArray());
         List<string> shown = Labels(output);
 
         Assert.Contains("[hud] k645 EXP x2", output);
@@ -486,6 +495,8 @@ public class StoryJobTests
         Assert.Contains("labTitle: Stages", shown[2]);
         Assert.Contains("labGlod: 700", shown[2]);
         Assert.Contains("\"ACHIEVEMENT_ID_BOSS_1\": 1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+        Assert.NotNull(boss);
+        Assert.Contains("labPower: 25%", shown[3]);
     }
 
     // ---------------------------------------------------------------------------- issue 6, job 5
