@@ -27,6 +27,9 @@ public class StoryJobTests
     /// <summary>A player turn: click the power button while it is green, then wait out both attacks.</summary>
     static readonly string[] GreenHit = { "click PowerButton[0]", "wait 3.5" };
 
+    /// <summary>Through a monster's dialog and the fight prompt into the battle room.</summary>
+    static readonly string[] IntoTheFight = { "click btnNext", "wait 1", "click btnAccept", "wait 1.5" };
+
     static string[] Play(params IEnumerable<string>[] parts)
     {
         return parts.SelectMany(p => p).ToArray();
@@ -208,9 +211,8 @@ public class StoryJobTests
         string output = Run(data, Play(ToStory, new[]
         {
             "click UIWidget[3][0]", "wait 2", "click UIWidget[4][4]", "wait 2", "click btnAccept", "wait 2",
-            "click UIWidget[4][2]", "wait 1", "click UIWidget[8][2]", "wait 2", "click btnNext", "wait 1",
-            "click btnAccept", "wait 1.5",
-        }, Repeat(3, GreenHit), new[]
+            "click UIWidget[4][2]", "wait 1", "click UIWidget[8][2]", "wait 2",
+        }, IntoTheFight, Repeat(3, GreenHit), new[]
         {
             "wait 2", "click WinerTip/btnAccept", "wait 2", "labels",
             "click btnMainMenu", "wait 5", "click btnXuzhang", "wait 6", "labels",
@@ -298,9 +300,8 @@ public class StoryJobTests
     [Fact]
     public void PowerButtonsMakeTheHeroAttackWeakerWhenLateAMissedTurnPassesAndThePowerBarFills()
     {
-        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
+        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, IntoTheFight, new[]
         {
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
             "labels", "click PowerButton[0]", "wait 3.5", "labels",
             "wait 1.5", "labels", "click PowerButton[0]", "wait 3.5", "labels",
             "wait 3.3", "labels", "click PowerButton[0]", "wait 3.5", "labels",
@@ -329,10 +330,7 @@ public class StoryJobTests
     [Fact]
     public void SkillsWaitForTheirPowerThenStrikeOrStrengthenForTheirTurnsAndTheBossUsesItsSkill()
     {
-        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
-        {
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5", "click UISkillButton[0]/goBtn",
-        }, Repeat(2, GreenHit), new[]
+        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, IntoTheFight, new[] { "click UISkillButton[0]/goBtn" }, Repeat(2, GreenHit), new[]
         {
             "labels", "click UISkillButton[1]/goBtn", "wait 3.5", "labels",
             // Two turns without a click: the buff counts down and goes.
@@ -356,8 +354,7 @@ public class StoryJobTests
         output = Run(PlayDriver.NewDataDir(), Play(ToStory, new[]
         {
             "click UIWidget[10][0]", "wait 3", "click UIWidget[5][6]", "wait 4", "click UIWidget[5][7]", "wait 1",
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
-        }, Repeat(2, GreenHit), new[] { "click UISkillButton[0]/goBtn", "wait 3.5", "labels" }));
+        }, IntoTheFight, Repeat(2, GreenHit), new[] { "click UISkillButton[0]/goBtn", "wait 3.5", "labels" }));
         hits = output.Replace("\r\n", "\n").Split('\n').Where(l => l.StartsWith("[hud] -")).ToList();
 
         // Hero 20 - 5 = 15 a click; the skill 15 + 10; the boss 25 - 10 = 15, its skill 15 + 5 on turn 3.
@@ -369,10 +366,7 @@ public class StoryJobTests
     [Fact]
     public void ABuffStillRunningWhenAFightIsWonIsGoneInTheNextFight()
     {
-        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
-        {
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
-        }, Repeat(2, GreenHit), new[] { "click UISkillButton[1]/goBtn", "wait 3.5" }, GreenHit, new[]
+        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, IntoTheFight, Repeat(2, GreenHit), new[] { "click UISkillButton[1]/goBtn", "wait 3.5" }, GreenHit, new[]
         {
             "wait 2", "click WinerTip/btnAccept", "wait 2", "click UIWidget[10][1]", "wait 2", "click UIWidget[10][2]", "wait 1",
             "click btnAccept", "wait 1.5",
@@ -401,10 +395,7 @@ public class StoryJobTests
     [Fact]
     public void WinningCountsTheRewardsRemovesTheMonsterAndCountsTheKill()
     {
-        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, new[]
-        {
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
-        }, Repeat(3, GreenHit), new[]
+        string output = Run(PlayDriver.NewDataDir(), Play(ToStory, ToSlime, IntoTheFight, Repeat(3, GreenHit), new[]
         {
             "wait 0.1", "labels", "wait 2", "labels", "click WinerTip/btnAccept", "wait 2", "labels",
             "click btnMainMenu", "wait 5", "click btnMission", "click btnAchievement", "labels",
@@ -477,14 +468,13 @@ public class StoryJobTests
         {
             // Floor 2: the EXP x2 and Gold x2 first, then the boss.
             "click UIWidget[10][0]", "wait 3", "click UIWidget[1][7]", "wait 5", "click UIWidget[9][7]", "wait 4",
-            "click UIWidget[5][6]", "wait 3", "click UIWidget[5][7]", "wait 1", "click btnNext", "wait 1",
-            "click btnAccept", "wait 1.5",
-        }, GreenHit).Cast<object>().Append(bossStands).Concat(Play(Repeat(5, GreenHit), new[]
+            "click UIWidget[5][6]", "wait 3", "click UIWidget[5][7]", "wait 1",
+        }, IntoTheFight, GreenHit).Cast<object>().Append(bossStands).Concat(Play(Repeat(5, GreenHit), new[]
         {
             "wait 2", "labels", "click WinerTip/btnAccept", "wait 2", "labels", "click btnNext", "wait 6", "labels",
             // Power clicked while the bar was full is not carried into the next scene's fights.
             "click StageMenu/btnBack", "wait 1", "click btnXuzhang", "wait 6",
-        }, ToSlime, new[] { "click btnNext", "wait 1", "click btnAccept", "wait 1.5" }, GreenHit, new[] { "labels" })).ToArray());
+        }, ToSlime, IntoTheFight, GreenHit, new[] { "labels" })).ToArray());
         List<string> shown = Labels(output);
 
         Assert.Contains("[hud] k645 EXP x2", output);
@@ -507,8 +497,7 @@ public class StoryJobTests
         string output = Run(PlayDriver.NewDataDir(), Play(ToStory, new[]
         {
             "click UIWidget[8][0]", "wait 2", "click UIWidget[8][1]", "wait 1", "click UIWidget[8][2]", "wait 1",
-            "click btnNext", "wait 1", "click btnAccept", "wait 1.5",
-        }, Repeat(3, GreenHit), new[]
+        }, IntoTheFight, Repeat(3, GreenHit), new[]
         {
             "wait 2", "click WinerTip/btnAccept", "wait 2",
             "click btnRole", "click btnToItem", "labels", "click UIItemInBag[0]", "labels", "click UIItemInBag[0]", "labels",
