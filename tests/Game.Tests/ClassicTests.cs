@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Classic mode (issue 9), played from the start as a player does: main menu, btnJDMS, Loading,
+/// Classic mode, played from the start as a player does: main menu, btnJDMS, Loading,
 /// ClassicMode on the classic map (src/Resources/jingdianban.json, two floors) with the bundled run
 /// (classic.json: hp 1000, atk 10, def 10). Floor 1, x across and y up, the hero starting at (5,0):
 ///   y6  book(1,6)  entrance(5,6)      red gem(9,6)
@@ -87,7 +87,7 @@ public class ClassicTests
     // ------------------------------------------------------------------------------------- jobs
 
     [Fact]
-    public void Job1_NewRun_StartsOnTheFirstFloorAtTheStartTileWithTheBundledRun()
+    public void NewRun_StartsOnTheFirstFloorAtTheStartTileWithTheBundledRun()
     {
         ClassicModeData run = null;
         Assert.True(SaveOrLoad.Load("classic", true, ref run));
@@ -113,7 +113,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job1_ASavedFloorWithAStatueIsDrawnWhole()
+    public void ASavedFloorWithAStatueIsDrawnWhole()
     {
         // A later start reads the saved map, here with a DengZhu statue (type 9) at (9,4).
         string data = PlayDriver.NewDataDir();
@@ -131,7 +131,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job2_Walking_FollowsClicksAndIgnoresThemWhileAMenuAFightOrAFloorChangeRuns()
+    public void Walking_FollowsClicksAndIgnoresThemWhileAMenuAFightOrAFloorChangeRuns()
     {
         string output = Play(
             "click UIWidget[3][2]", "wait 2", "labels",
@@ -157,7 +157,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job3_Items_ChangeTheRunAndEmptyTheirTiles()
+    public void Items_ChangeTheRunAndEmptyTheirTiles()
     {
         string output = Play(
             "click UIWidget[1][1]", "wait 3", "labels",
@@ -191,7 +191,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job4_Doors_OpenWithAKeyOfTheirColourElseTheHeroStays()
+    public void Doors_OpenWithAKeyOfTheirColourElseTheHeroStays()
     {
         string output = Play(
             // With only the blue key (taken at (5,1)) the yellow door stays shut.
@@ -215,7 +215,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job5_Monsters_TheBeatableOneIsFoughtAtOnceTheOtherLeftAlone()
+    public void Monsters_TheBeatableOneIsFoughtAtOnceTheOtherLeftAlone()
     {
         string output = Play(
             "click UIWidget[1][3]", "wait 3", "labels", "wait 1", "labels", "wait 4", "labels",
@@ -252,7 +252,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job5_Monsters_RewardsDoubleWithTheExpAndGoldItems()
+    public void Monsters_RewardsDoubleWithTheExpAndGoldItems()
     {
         string output = Play(
             (Action)(() =>
@@ -268,7 +268,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job5_Monsters_BeatingHuolongLeadsToTheEndScreen()
+    public void Monsters_BeatingHuolongLeadsToTheEndScreen()
     {
         // Both gems and a level (bought with the slime's exp) make huolong (100 hp, 60 atk, 15 def)
         // beatable: atk 20, def 20.
@@ -286,7 +286,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job6_Entrances_ChangeTheFloorAndUnlockIt()
+    public void Entrances_ChangeTheFloorAndUnlockIt()
     {
         List<string> unlocked = null;
         string saved = null;
@@ -316,7 +316,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job7_Shop_PaysAndRaisesOrRefuses()
+    public void Shop_PaysAndRaisesOrRefuses()
     {
         UserProfile profile = null;
         Assert.True(SaveOrLoad.Load("profile", true, ref profile));
@@ -367,7 +367,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job8_ShoeTeleportsToUnlockedFloors_BookShowsTheFloorsMonsters()
+    public void ShoeTeleportsToUnlockedFloors_BookShowsTheFloorsMonsters()
     {
         string output = Play(
             "click UIWidget[1][3]", "wait 8", "click UIWidget[1][6]", "wait 3",
@@ -405,7 +405,7 @@ public class ClassicTests
     }
 
     [Fact]
-    public void Job9_Title_AsksThenBackToTheMainMenu_ReenteringRestoresTheRun()
+    public void Title_AsksThenBackToTheMainMenu_ReenteringRestoresTheRun()
     {
         string output = Play(
             "click UIWidget[3][1]", "wait 3", "click UIWidget[5][3]", "wait 3",

@@ -30,7 +30,7 @@ public class MenuJobTests
         return File.ReadAllText(Path.Combine(data, "playerprefs.json"));
     }
 
-    // ---------------------------------------------------------------------------- issue 5
+    // ---------------------------------------------------------------------------- the start and the main menu
 
     [Fact]
     public void FirstStartWritesTheSavesAndTheLogoDownloadsBeforeTheCartoon()
@@ -225,7 +225,7 @@ public class MenuJobTests
         Assert.DoesNotContain("labTipXuzhang", shown[2]);
     }
 
-    // ---------------------------------------------------------------------------- issue 6
+    // ---------------------------------------------------------------------------- the role menu
 
     [Fact]
     public void RoleMenuShowsTheRoleAndStepsThroughTheRolesWithinTheEnds()
@@ -366,7 +366,7 @@ public class MenuJobTests
         Assert.Contains("labGlod: 600", shown[0]);
     }
 
-    // ---------------------------------------------------------------------------- issue 10
+    // ---------------------------------------------------------------------------- the shops and the store
 
     [Fact]
     public void DiamondShopBuysOnlyWhatTheStoreGrants()

@@ -5,7 +5,7 @@ using Xunit;
 using static PlayDriver;
 
 /// <summary>
-/// The story mode's jobs (issues 7 and 8, and the potion of issue 6), played through examples/Play
+/// The story mode's jobs (the map, its fights and the bag's potion), played through examples/Play
 /// on the story map of src/Resources/xuzhang.json as a player types them. The hero starts on
 /// UIWidget[5][0] of floor 1; the map objects show as labels "what on UIWidget[x][y]".
 /// </summary>
@@ -45,7 +45,7 @@ public class StoryJobTests
         return PlayDriver.Run(data, commands);
     }
 
-    // ---------------------------------------------------------------------------- issue 7
+    // ---------------------------------------------------------------------------- the map
 
     [Fact]
     public void EnteringDrawsTheFrontFloorWithEverythingOnItAndTheHeroOnTheStartTile()
@@ -227,7 +227,7 @@ public class StoryJobTests
         Assert.Contains("labHero: zhanshi on UIWidget[5][0]", shown[1]);
     }
 
-    // ---------------------------------------------------------------------------- issue 8
+    // ---------------------------------------------------------------------------- talks and fights
 
     [Fact]
     public void WalkingIntoMonstersPlaysTheirDialogsThenThePromptATriggerStartsItsGuardedFightAndNoHealthOnlyGetsANotice()
@@ -489,7 +489,7 @@ public class StoryJobTests
         Assert.Contains("labPower: 25%", shown[3]);
     }
 
-    // ---------------------------------------------------------------------------- issue 6, job 5
+    // ---------------------------------------------------------------------------- the bag
 
     [Fact]
     public void APotionFromTheBagHealsAHurtHeroAndDoesNothingAtFullHealth()
