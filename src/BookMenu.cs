@@ -53,7 +53,7 @@ public class BookMenu : MonoBehaviour
 
         GlobalManager gMgr = MonoSingleton<GlobalManager>.Instance;
         List<string> keys = new List<string>();
-        List<NodeData> all = MapManager.GetAllEntity(4);
+        List<NodeData> all = MapManager.GetAllEntity(Def.Monster);
         for (int i = 0, imax = all.Count; i < imax; i++)
         {
             MonsterProfile mp = null;

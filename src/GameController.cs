@@ -25,7 +25,7 @@ public class GameController : MonoSingleton<GameController> {
         // On teardown, every monster killed on this map is put back as a monster tile (typeId 4)
         // with its saved hashId, so the saved map data holds them again.
         foreach (KeyValuePair<NodeData, int> pair in refreshAbleMonster) {
-            pair.Key.typeId = 4;
+            pair.Key.typeId = Def.Monster;
             pair.Key.hashId = pair.Value;
         }
         // Clearing the map keeps the next map's kills from being restored onto tiles of this one.
@@ -128,7 +128,7 @@ public class GameController : MonoSingleton<GameController> {
         // Only item tiles (typeId 3) set profileMgr. Every other type leaves it null and goes to
         // the entrance check further down.
         switch (nodeData.typeId) {
-            case 3: //道具
+            case Def.Item: //道具
                 profileMgr = MonoSingleton<GlobalManager>.Instance.itemMgr;
                 if (profileMgr != null) {
                     ItemProfile profile = null;
@@ -138,9 +138,9 @@ public class GameController : MonoSingleton<GameController> {
                             string tipText = Localization.Get("k645") + " " + Localization.Get(desc.title) + " ";
                             // Item ids 8 and 9 add a fixed stat text to the tip. Other items show
                             // only their title.
-                            if (nodeData.hashId == 8)
+                            if (nodeData.hashId == Def.HongBaoShi)
                                 tipText += "ATK +3";
-                            else if (nodeData.hashId == 9)
+                            else if (nodeData.hashId == Def.LanBaoShi)
                                 tipText += "DEF +3";
                             hudTip.Add(tipText, Color.yellow);
                         }
@@ -165,7 +165,7 @@ public class GameController : MonoSingleton<GameController> {
             // The entrance branch is reached only when no profile manager was chosen, meaning the
             // tile is not an item.
             switch (nodeData.typeId) {
-                case 5: //出入口
+                case Def.Entrance: //出入口
                     // A map change that has started returns false. This keeps MoveFinish from
                     // putting an Idle animation on the old map during the fade.
                     if (EncounterEntrance(nodeData))
@@ -197,7 +197,7 @@ public class GameController : MonoSingleton<GameController> {
         GlobalManager.mover.moveTarget.position = GlobalManager.mapMgr.widgets[born.x, born.y].transform.position;
 
         foreach (KeyValuePair<NodeData, int> pair in refreshAbleMonster) {
-            pair.Key.typeId = 4;
+            pair.Key.typeId = Def.Monster;
             pair.Key.hashId = pair.Value;
         }
         refreshAbleMonster.Clear();
@@ -232,7 +232,7 @@ public class GameController : MonoSingleton<GameController> {
             switch (wantTo.typeId) {
                 // An event tile with a BattleTrigger points through toX/toY at the monster tile it
                 // guards. The fight is with that monster, not with the event tile itself.
-                case 7:
+                case Def.Events:
                     ProfileManager profileMgr = MonoSingleton<GlobalManager>.Instance.eventMgr;
                     if (profileMgr != null) {
                         EventProfile profile = null;
@@ -243,7 +243,7 @@ public class GameController : MonoSingleton<GameController> {
                                     // The guarded tile counts only while it is still a monster
                                     // (typeId 4). After the kill its typeId becomes 0, so the
                                     // trigger no longer fires.
-                                    if (idFromNodeData.typeId == 4) {
+                                    if (idFromNodeData.typeId == Def.Monster) {
                                         MonsterProfile monsterProfile = null;
                                         if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(idFromNodeData.hashId, out monsterProfile)) {
                                             // When Encounter returns false, the battle prompt
@@ -261,12 +261,12 @@ public class GameController : MonoSingleton<GameController> {
                         }
                     }
                     break;
-                case 4:
-                    MonsterProfile monsterProfile1 = null;
-                    if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(wantTo.hashId, out monsterProfile1)) {
-                        allow = monsterProfile1.Encounter(nodeStayInData, wantTo);
+                case Def.Monster:
+                    MonsterProfile monster = null;
+                    if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(wantTo.hashId, out monster)) {
+                        allow = monster.Encounter(nodeStayInData, wantTo);
                         if (!allow) {
-                            MonsterStoryDialogs battleDialogs = monsterProfile1.battleDialogs;
+                            MonsterStoryDialogs battleDialogs = monster.battleDialogs;
                             // A dialogId of 0 means no story dialog is pending. The normal dialog
                             // is used, or the battle starts directly.
                             int dialogId = 0;
@@ -289,13 +289,13 @@ public class GameController : MonoSingleton<GameController> {
                             // Fallback for when no unfinished story dialog was found, including
                             // the error cases above.
                             if (dialogId <= 0) {
-                                if (MonsterStoryDialogs.HasDialog(monsterProfile1.normalDialogId)) {
-                                    DialogItem di = MonoSingleton<GlobalManager>.Instance.GetDialog(monsterProfile1.normalDialogId);
+                                if (MonsterStoryDialogs.HasDialog(monster.normalDialogId)) {
+                                    DialogItem di = MonoSingleton<GlobalManager>.Instance.GetDialog(monster.normalDialogId);
                                     if (di != null) {
                                         if (!di.isStoryDialog) {
                                             //普通对话, 播放完之后进入战斗
                                             dialogBox.onDialogFinished = () => {
-                                                BattleAccepter(wantTo, monsterProfile1);
+                                                BattleAccepter(wantTo, monster);
                                             };
                                             dialogBox.Begin(di);
                                             baseMenu.SetBtnsActive(false);
@@ -306,7 +306,7 @@ public class GameController : MonoSingleton<GameController> {
                                         Debug.LogError(233);
                                     }
                                 } else {
-                                    BattleAccepter(wantTo, monsterProfile1);
+                                    BattleAccepter(wantTo, monster);
                                 }
 
                             } else {
@@ -318,7 +318,7 @@ public class GameController : MonoSingleton<GameController> {
                                             // Marks the story as finished before the battle, so a
                                             // later fight with this monster skips it.
                                             di.OnFinished();
-                                            BattleAccepter(wantTo, monsterProfile1);
+                                            BattleAccepter(wantTo, monster);
                                         };
                                         dialogBox.Begin(di);
                                         baseMenu.SetBtnsActive(false);
@@ -332,11 +332,10 @@ public class GameController : MonoSingleton<GameController> {
                         }
                     }
                     break;
-                case 2: //门
+                case Def.Door: //门
                     DoorProfile door = null;
                     if (MonoSingleton<GlobalManager>.Instance.doorMgr.GetProfile<DoorProfile>(wantTo.hashId, out door)) {
-                        bool canByStep = door.Encounter(nodeStayInData, wantTo);
-                        if (canByStep)
+                        if (door.Encounter(nodeStayInData, wantTo))
                             DoorAccepter(wantTo, door.needKey);
                         else {
                             DoorTiper(door.needKey);
@@ -347,7 +346,7 @@ public class GameController : MonoSingleton<GameController> {
                     }
                     break;
 
-                case 6: //NPC
+                case Def.Npc: //NPC
                     NPCProfile npc = null;
                     if (MonoSingleton<GlobalManager>.Instance.npcMgr.GetProfile<NPCProfile>(wantTo.hashId, out npc)) {
                         // An NPC tile is never walked onto. All trigger types block the step, even
@@ -491,7 +490,7 @@ public class GameController : MonoSingleton<GameController> {
                 // The tile is cleared even when the door object was missing, so it is never asked
                 // about again.
                 nodeData.hashId = 0; //清理，防止退回去再开一扇门
-                nodeData.typeId = 0;
+                nodeData.typeId = Def.Empty;
             };
         };
         tip.Open(true);
@@ -503,7 +502,7 @@ public class GameController : MonoSingleton<GameController> {
     /// Input stays off until the fade-out ends.
     /// </summary>
     bool EncounterEntrance(NodeData nodeStayIn) {
-        bool out_ = false;
+        bool switching = false;
         string toMapPath = nodeStayIn.toMap;
         if (toMapPath == string.Empty) {
             Debug.LogWarning(233);
@@ -535,7 +534,7 @@ public class GameController : MonoSingleton<GameController> {
                     baseMenu.SetBtnsActive(false);
                     fader.FadeIn();
                     enabled = false;
-                    out_ = true;
+                    switching = true;
                 } else {
                     Debug.LogWarning(233);
                 }
@@ -543,7 +542,7 @@ public class GameController : MonoSingleton<GameController> {
                 Debug.LogWarning(233);
             }
         }
-        return out_;
+        return switching;
     }
 
     /// <summary>
@@ -569,9 +568,8 @@ public class GameController : MonoSingleton<GameController> {
                 string content = Localization.Get("k201") + ":" + monsterProfileInDB.health + "\n"
                     + Localization.Get("k199") + ":" + monsterProfileInDB.damage + "\n"
                     + Localization.Get("k202") + ":" + monsterProfileInDB.defence + "";
-                // The double cast lets battleTip be used as a BattleTip even though its declared
-                // type is GenericTip.
-                BattleTip bTip = (BattleTip)(object)tip;
+                // battleTip is declared as a GenericTip; it holds a BattleTip.
+                BattleTip bTip = (BattleTip)tip;
                 bTip.SetType(content, monsterProfile.monsterKey);
                 tip.onAccept = () => {
                     tip.Open(false).onCloseFinished = () => {
@@ -637,7 +635,7 @@ public class GameController : MonoSingleton<GameController> {
                                         MonoSingleton<UserManager>.Instance.userPrefs.SetInt("stageClearTimes", stageClearTimes + 1);
 
                                         monsterNd.hashId = 0; //清除数据,防止再次触发
-                                        monsterNd.typeId = 0;
+                                        monsterNd.typeId = Def.Empty;
                                         // A penalty of 0 stops pathfinding from treating the
                                         // cleared tile as costly.
                                         astarMgr.map.Get(monsterNd.x, monsterNd.y).penalty = 0;
@@ -692,7 +690,7 @@ public class GameController : MonoSingleton<GameController> {
                                 // After a loss, one item 1100 can be spent to revive. Without one,
                                 // or on cancel, the game goes back to the main menu.
                                 EventDelegate.Callback chongShengShiZiJiaUseCheck = () => {
-                                    int zijia = MonoSingleton<UserManager>.Instance.GetItemNumber(1100);
+                                    int zijia = MonoSingleton<UserManager>.Instance.GetItemNumber(Def.ChongShengShiZiJia);
                                     if (zijia > 0) {
                                         GenericTip gTip = baseMenu.genericTip;
                                         gTip.SetType(Localization.Get("k596"), Localization.Get("k633"), GenericTip.TipType.CancelOrAccept);
@@ -700,7 +698,7 @@ public class GameController : MonoSingleton<GameController> {
                                             MonoSingleton<UserManager>.Instance.UseItem("ChongShengShiZiJia");
                                             // UseItem applies the effect, and the count is lowered
                                             // separately by 1.
-                                            MonoSingleton<UserManager>.Instance.UpdateItemNumber(1100, -1);
+                                            MonoSingleton<UserManager>.Instance.UpdateItemNumber(Def.ChongShengShiZiJia, -1);
                                             gTip.onCloseFinished = () => {
                                                 enabled = true;
                                                 baseMenu.SetBtnsActive(true);

@@ -146,11 +146,11 @@ public class GameController2 : MonoBehaviour {
         data.lastY = nodeData.y;
 
         switch (nodeData.typeId) {
-            case 3: //道具
+            case Def.Item: //道具
                 if (nodeData.hashId > 0)
                     PickUp(nodeData);
                 break;
-            case 5: //出入口
+            case Def.Entrance: //出入口
                 if (EncounterEntrance(nodeData))
                     return false;
                 break;
@@ -202,7 +202,7 @@ public class GameController2 : MonoBehaviour {
         }
 
         GlobalManager.mapMgr.DestroyItemGo(nodeData);
-        nodeData.typeId = 0;
+        nodeData.typeId = Def.Empty;
         nodeData.hashId = 0;
         UpdateRolePanel();
     }
@@ -219,7 +219,7 @@ public class GameController2 : MonoBehaviour {
 
         if (wantTo.hashId > 0) {
             switch (wantTo.typeId) {
-                case 4: //怪物
+                case Def.Monster: //怪物
                     allow = false;
                     MonsterProfile monsterProfile = null;
                     if (MonoSingleton<GlobalManager>.Instance.monsterMgr.GetProfile<MonsterProfile>(wantTo.hashId, out monsterProfile)) {
@@ -231,15 +231,15 @@ public class GameController2 : MonoBehaviour {
                         }
                     }
                     break;
-                case 2: //门
+                case Def.Door: //门
                     allow = false;
                     DoorProfile door = null;
                     if (MonoSingleton<GlobalManager>.Instance.doorMgr.GetProfile<DoorProfile>(wantTo.hashId, out door)) {
                         DoorAccepter(wantTo, door);
                     }
                     break;
-                case 6: //NPC
-                case 7: //事件
+                case Def.Npc: //NPC
+                case Def.Events: //事件
                     allow = false;
                     break;
                 default:
@@ -322,7 +322,7 @@ public class GameController2 : MonoBehaviour {
 
         UseKeys(door.type, door.needKey);
         nodeData.hashId = 0; //清理，防止退回去再开一扇门
-        nodeData.typeId = 0;
+        nodeData.typeId = Def.Empty;
         UpdateRolePanel();
 
         Dictionary<NodeData, GameObject> doors = GlobalManager.mapMgr.doors;
@@ -354,7 +354,7 @@ public class GameController2 : MonoBehaviour {
     /// the switch is under way; input stays off until the fade-out ends.
     /// </summary>
     bool EncounterEntrance(NodeData nodeStayIn) {
-        bool out_ = false;
+        bool switching = false;
         string toMapPath = nodeStayIn.toMap;
         if (toMapPath == string.Empty) {
             Debug.LogWarning(233);
@@ -376,7 +376,7 @@ public class GameController2 : MonoBehaviour {
                     };
                     fader.FadeIn();
                     enabled = false;
-                    out_ = true;
+                    switching = true;
                 } else {
                     Debug.LogWarning(233);
                 }
@@ -384,7 +384,7 @@ public class GameController2 : MonoBehaviour {
                 Debug.LogWarning("Not Find Map " + toMapPath);
             }
         }
-        return out_;
+        return switching;
     }
 
     /// <summary>

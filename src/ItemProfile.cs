@@ -42,16 +42,16 @@ public class ItemProfile : Profile
 		 case ItemType.Other:	break;
 		 }
 
-		 stayIn.typeId = 0;
+		 stayIn.typeId = Def.Empty;
 		 stayIn.hashId = 0;
 
 		 // These specific hash ids also raise the role's red or blue counter.
 		 switch(hashId)
 		 {
-		 case 8:
+		 case Def.HongBaoShi:
 			 MonoSingleton<UserManager>.Instance.GetRoleProfile().red ++;
 			 break;
-		 case 9:
+		 case Def.LanBaoShi:
 			 MonoSingleton<UserManager>.Instance.GetRoleProfile().blue ++;
 			 break;
 		 }

@@ -46,12 +46,12 @@ public class MapManager : MonoBehaviour
 	[HideInInspector]
 	public float sizeScale = 1f;
 
-	public int xCount = 11;
-	public int yCount = 8;
-	public int size = 93;
+	public int xCount = Def.xCount;
+	public int yCount = Def.yCount;
+	public int size = Def.defaultSize;
 
-	public int monsterScaleInMap = 55;
-	private float monsterYOffset = -25f;
+	public int monsterScaleInMap = Def.scaleInMap;
+	private float monsterYOffset = Def.offsetYInMap;
 
 	public Dictionary<NodeData, GameObject> activeMonsterGo = new Dictionary<NodeData, GameObject>();
 	public Dictionary<NodeData, GameObject> doors = new Dictionary<NodeData, GameObject>();
@@ -226,18 +226,18 @@ public class MapManager : MonoBehaviour
 			yield break;
         }
 
-        MapData tmp = null;
+        MapData mapData = null;
 
 		// Map keys must be unique, because doors and entrances find their target by key. A
 		// duplicate stops the game.
 		for (int i = 0, max = mapDataInfo.mapDataList.Count; i < max; i++) {
-			tmp = mapDataInfo.mapDataList[i];
-			if (mapDatas.ContainsKey (tmp.key)) {	
-				Debug.LogError ("地图名字重复," + tmp.key);
+			mapData = mapDataInfo.mapDataList[i];
+			if (mapDatas.ContainsKey (mapData.key)) {	
+				Debug.LogError ("地图名字重复," + mapData.key);
 				Application.Quit ();
 				yield break;
 			} else {
-				mapDatas.Add(tmp.key, tmp);
+				mapDatas.Add(mapData.key, mapData);
 			}
 		}
 
@@ -252,8 +252,8 @@ public class MapManager : MonoBehaviour
 		MapData.current = mapDatas[mapDataInfo.front];
 		// Everything is scaled against a 93-pixel tile. For example, size 124 gives a sizeScale of
 		// about 1.333 and a monster Y offset of about -33.3.
-		sizeScale = 1f * size / 93;
-		monsterYOffset = sizeScale * -25;
+		sizeScale = 1f * size / Def.defaultSize;
+		monsterYOffset = sizeScale * Def.offsetYInMap;
 		
 		GameObject widgetRoot = null;
 
@@ -426,13 +426,13 @@ public class MapManager : MonoBehaviour
 		for (int i = 0; i < xCount; i++) {
 			for (int j = 0; j < yCount; j++) {
 				entranceNode = MapData.current.nodeDatas[i, j];
-				if (entranceNode.typeId == 5) {
+				if (entranceNode.typeId == Def.Entrance) {
 					// IndexOf gives -1 when the entrance leads to no known map, and -1 wins the
 					// Min below. Of two entrances to the same map, the first found is kept.
-					int tmp = mapDataInfo.mapDataList.IndexOf(GetToMapByEntrance(entranceNode));
-					mapIndexList.Add (tmp);
-					if (!indexNodeDict.ContainsKey(tmp)) {
-						indexNodeDict.Add(tmp, entranceNode);
+					int mapIndex = mapDataInfo.mapDataList.IndexOf(GetToMapByEntrance(entranceNode));
+					mapIndexList.Add (mapIndex);
+					if (!indexNodeDict.ContainsKey(mapIndex)) {
+						indexNodeDict.Add(mapIndex, entranceNode);
 					}
 				}
 			}
@@ -464,7 +464,7 @@ public class MapManager : MonoBehaviour
 
 		for (int k = 0; k < 4; k++) {
 			if (n[k] != null) {
-				if (n[k].typeId == 0) {
+				if (n[k].typeId == Def.Empty) {
 					return n[k];
 				}
 			}
@@ -475,7 +475,7 @@ public class MapManager : MonoBehaviour
 
 	public MapData GetToMapByEntrance(NodeData nd)
 	{
-		if (nd.typeId != 5) {
+		if (nd.typeId != Def.Entrance) {
 			Debug.LogWarning(233);
 		} else {
 			MapData md = null;
@@ -558,13 +558,13 @@ public class MapManager : MonoBehaviour
 		}
 
 		for (int i = 0; i < xCount; i++) {
-			// Depth band per tile: flag restarts at 0 for each column and drops by 8 per row, and
-			// sprite s of a tile gets depth flag + s. For example, at row 0 sprite 2 gets -8 + 2 =
+			// Depth band per tile: depthBase restarts at 0 for each column and drops by 8 per row, and
+			// sprite s of a tile gets depth depthBase + s. For example, at row 0 sprite 2 gets -8 + 2 =
 			// -6, and at row 1 it gets -16 + 2 = -14. Tiles with a higher y are drawn further
 			// back, and up to 8 sprites fit in a tile before its band runs into the next row.
-			int flag = 0;
+			int depthBase = 0;
 			for (int j = 0; j < yCount; j++) {
-				flag -= 8;
+				depthBase -= 8;
 				nodeData = datas[i, j];
 				// Coordinates are rewritten from the array position on every switch, so x and y on
 				// a NodeData always match where it sits in nodeDatas, whatever the loaded file
@@ -589,7 +589,7 @@ public class MapManager : MonoBehaviour
 						continue;
 					}
 					
-					sp = NGUITools2.AddSprite (widget.gameObject, uiAtlas, nodeSpriteData.spName, UIBasicSprite.Type.Sliced, flag + s, size, 0);
+					sp = NGUITools2.AddSprite (widget.gameObject, uiAtlas, nodeSpriteData.spName, UIBasicSprite.Type.Sliced, depthBase + s, size, 0);
 					
 					if (nodeSpriteData.flip == 1) {
 						sp.flip = UIBasicSprite.Flip.Horizontally;
@@ -636,32 +636,32 @@ public class MapManager : MonoBehaviour
 		if (Application.loadedLevelName == "StoryMode") {
 			switch (nd.typeId)
 			{
-			case 5:
+			case Def.Entrance:
 				n.penalty = 100;
 				break;
-			case 4:
+			case Def.Monster:
 				n.penalty = 200;
 				break;
-			case 6:
+			case Def.Npc:
 				n.penalty = 100;
 				break;
-			case 2:
+			case Def.Door:
 				n.penalty = 100;
 				break;
 			}
 		} else {
 			switch (nd.typeId)
 			{
-			case 5:
+			case Def.Entrance:
 				n.penalty = 150;
 				break;
-			case 4:
+			case Def.Monster:
 				n.penalty = 100;
 				break;
-			case 6:
+			case Def.Npc:
 				n.penalty = 100;
 				break;
-			case 2:
+			case Def.Door:
 				n.penalty = 150;
 				break;
 			}
@@ -685,31 +685,31 @@ public class MapManager : MonoBehaviour
 			Profile p = null;
 
 			switch (nd.typeId) {
-			case 2:
+			case Def.Door:
 				if (gMgr.doorMgr.GetProfile(nd.hashId, out p)) {
 					prefab = p.prefab;
 				}
 				dictItem = doors;
 				break;
-			case 3:
+			case Def.Item:
 				if (gMgr.itemMgr.GetProfile(nd.hashId, out p)) {
 					prefab = p.prefab;
 				}
 				dictItem = items;
 				break;
-			case 6:
+			case Def.Npc:
 				if (gMgr.npcMgr.GetProfile(nd.hashId, out p)) {
 					prefab = p.prefab;
 				}
 				dictItem = npcs;
 				break;
-			case 4:
+			case Def.Monster:
 				if (gMgr.monsterMgr.GetProfile(nd.hashId, out p)) {
-					MonsterProfile m2p = p as MonsterProfile;
-					if (m2p != null) {
-						string monsterKey = m2p.monsterKey;
+					MonsterProfile monsterProfile = p as MonsterProfile;
+					if (monsterProfile != null) {
+						string monsterKey = monsterProfile.monsterKey;
 						if (!string.IsNullOrEmpty (monsterKey)) {
-							RolePrefabs rp = m2p.isBoss ? bossPrefabInMap : monsterPrefabInMap;
+							RolePrefabs rp = monsterProfile.isBoss ? bossPrefabInMap : monsterPrefabInMap;
 							// ClassicMode always uses the normal monster prefabs, even for bosses.
 							// When a key has no prefab, it falls back to the XiaoGuai prefab.
 							if (Application.loadedLevelName == "ClassicMode") {
@@ -719,7 +719,7 @@ public class MapManager : MonoBehaviour
 									if (xiaoguai != null) {
 										prefab = xiaoguai.prefab;
 										if (prefab == null) {
-											Debug.LogWarning ("Not Find Prefab " + m2p.monsterKey);
+											Debug.LogWarning ("Not Find Prefab " + monsterProfile.monsterKey);
 											Application.Quit ();
 										}
 									} else {
@@ -733,7 +733,7 @@ public class MapManager : MonoBehaviour
 							} else {
 								prefab = rp.GetGO(monsterKey);
 								if (prefab == null) {
-									Debug.LogWarning ("Not Find Prefab " + m2p.monsterKey);
+									Debug.LogWarning ("Not Find Prefab " + monsterProfile.monsterKey);
 									Application.Quit ();
 								}
 							}
@@ -742,7 +742,7 @@ public class MapManager : MonoBehaviour
 				}
 				dictItem = activeMonsterGo;
 				break;
-			case 9:
+			case Def.DengZhu:
 				if (gMgr.dengzhuMgr.GetProfile(nd.hashId, out p)) {
 					prefab = p.prefab;
 				}
@@ -756,14 +756,14 @@ public class MapManager : MonoBehaviour
 				GameObject go = NGUITools.AddChild(widget.gameObject, prefab);
 				go.name = prefab.name;
 
-				if (nd.typeId == 4) {
+				if (nd.typeId == Def.Monster) {
 					MonsterProfile mp = null;
 					if (gMgr.monsterMgr.GetProfile<MonsterProfile>(nd.hashId, out mp)) {
 						// The scale, offset and skin are wrapped in cb so that StoryMode can skip
 						// them for bosses, which then keep their prefab transform.
 						EventDelegate.Callback cb = delegate {
 							go.transform.localScale = new Vector3(monsterScaleInMap, monsterScaleInMap, 1); 
-							go.transform.localPosition = new Vector3(0, monsterYOffset, -5);
+							go.transform.localPosition = new Vector3(0, monsterYOffset, Def.offsetZInMap);
 							
 							if (xiaoguai != null) {
 								string skinKey = xiaoguai.GetSkin(mp.monsterKey);
@@ -790,9 +790,9 @@ public class MapManager : MonoBehaviour
 					// Monsters are reparented after being placed under the tile widget, so they
 					// keep that position but draw on pnlMonster.
 					go.transform.parent = pnlMonster.transform;
-				} else if (nd.typeId == 9) {
+				} else if (nd.typeId == Def.DengZhu) {
 					go.transform.localScale = new Vector3(monsterScaleInMap, monsterScaleInMap, 1); 
-					go.transform.localPosition = new Vector3(0, monsterYOffset, -5);
+					go.transform.localPosition = new Vector3(0, monsterYOffset, Def.offsetZInMap);
 					go.transform.parent = pnlDengzhu.transform;
 				} else {
 					ApplyScaleSize(4, go.GetComponentsInChildren<UISprite>()); 
@@ -806,7 +806,7 @@ public class MapManager : MonoBehaviour
 			}
 		}
 
-		return nd.typeId != 1;
+		return nd.typeId != Def.Building;
 	}
 
 	/// <summary>
@@ -832,7 +832,7 @@ public class MapManager : MonoBehaviour
 		
 		switch (lastDir)
 		{
-		case 0:
+		case Def.Up:
 			if (y + 1 <= height - 1) {
 				ns[0] = toMd.nodeDatas[x, y + 1];
 			}
@@ -846,7 +846,7 @@ public class MapManager : MonoBehaviour
 				ns[3] = toMd.nodeDatas[x + 1, y];
 			}
 			break;
-		case 1:
+		case Def.Down:
 			if (y - 1 >= 0) {
 				ns[0] = toMd.nodeDatas[x, y - 1];
 			}
@@ -860,7 +860,7 @@ public class MapManager : MonoBehaviour
 				ns[3] = toMd.nodeDatas[x + 1, y];
 			}
 			break;
-		case 2:
+		case Def.Left:
 			if (x - 1 >= 0) {
 				ns[0] = toMd.nodeDatas[x - 1, y];
 			}
@@ -874,7 +874,7 @@ public class MapManager : MonoBehaviour
 				ns[3] = toMd.nodeDatas[x, y - 1];
 			}
 			break;
-		case 3:
+		case Def.Right:
 			if (x + 1 <= width - 1) {
 				ns[0] = toMd.nodeDatas[x + 1, y];
 			}
@@ -896,7 +896,7 @@ public class MapManager : MonoBehaviour
 		for (int i = 0; i < 4; i++) {
 			n = ns[i];
 			if (n != null) {
-				if (n.typeId == 0) {
+				if (n.typeId == Def.Empty) {
 					bronNd = n;
 					break;
 				}

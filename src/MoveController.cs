@@ -81,49 +81,49 @@ public class MoveController : MonoBehaviour
     {
         if (from == to || (from.x == to.x && from.y == to.y) || (from.x != to.x && from.y != to.y))
         {
-            return -1;
+            return Def.Undefined;
         }
         if (to.y > from.y)
         {
-            return 0;
+            return Def.Up;
         }
         if (to.y < from.y)
         {
-            return 1;
+            return Def.Down;
         }
         if (to.x < from.x)
         {
-            return 2;
+            return Def.Left;
         }
         if (to.x > from.x)
         {
-            return 3;
+            return Def.Right;
         }
-        return -1;
+        return Def.Undefined;
     }
     public static int GetDirection(NodeData from, NodeData to)
     {
         if (from == to || (from.x == to.x && from.y == to.y) || (from.x != to.x && from.y != to.y))
         {
-            return -1;
+            return Def.Undefined;
         }
         if (to.y > from.y)
         {
-            return 0;
+            return Def.Up;
         }
         if (to.y < from.y)
         {
-            return 1;
+            return Def.Down;
         }
         if (to.x < from.x)
         {
-            return 2;
+            return Def.Left;
         }
         if (to.x > from.x)
         {
-            return 3;
+            return Def.Right;
         }
-        return -1;
+        return Def.Undefined;
     }
     /// <summary>
     /// There is no diagonal check here, so y wins over x: from (0,0) to (1,1) gives 0.
@@ -132,21 +132,21 @@ public class MoveController : MonoBehaviour
     {
         if (to.y > from.y)
         {
-            return 0;
+            return Def.Up;
         }
         if (to.y < from.y)
         {
-            return 1;
+            return Def.Down;
         }
         if (to.x < from.x)
         {
-            return 2;
+            return Def.Left;
         }
         if (to.x > from.x)
         {
-            return 3;
+            return Def.Right;
         }
-        return -1;
+        return Def.Undefined;
     }
 
     public float uiScale
@@ -162,14 +162,14 @@ public class MoveController : MonoBehaviour
     public UIRoot uiRoot { get; private set; }
 
     /// <summary>
-    /// Must run before any move. The starting facing is 1.
+    /// Must run before any move. The starting facing is Down.
     /// </summary>
     public void Init(Transform moveTarget, UIRoot uiRoot)
     {
         this.moveTarget = moveTarget;
         this.uiRoot = uiRoot;
         moving = false;
-        lastDirection = 1;
+        lastDirection = Def.Down;
         cachePath = new List<Node>();
         to = null;
     }
@@ -248,14 +248,14 @@ public class MoveController : MonoBehaviour
         var from = current;
         to = cachePath[0];
         cachePath.RemoveAt(0);
-        // isOk is set when checkLimits rejects the step. Only then is the tween skipped.
-        bool isOk = false;
+        // rejected is set when checkLimits rejects the step. Only then is the tween skipped.
+        bool rejected = false;
         if (checkLimits != null)
         {
             if (!checkLimits(from, to))
             {
                 StopMove();
-                isOk = true;
+                rejected = true;
                 if (checkFailed != null) checkFailed(from,to);
             }
             else if(toNextBegin != null)
@@ -268,7 +268,7 @@ public class MoveController : MonoBehaviour
             toNextBegin(from, to);
         }
 
-        if (!isOk)
+        if (!rejected)
         {
             var direction = GetDirection(from, to);
             // The node overload returns -1 for identical nodes, so the facing is taken from the
@@ -280,7 +280,7 @@ public class MoveController : MonoBehaviour
             }
             // Already on the target with no offset: facing is left as is, and the step completes
             // at once below without a tween.
-            if (from == to && direction == -1)
+            if (from == to && direction == Def.Undefined)
             {
             }
             else if (direction != lastDirection)
@@ -294,27 +294,27 @@ public class MoveController : MonoBehaviour
             var target = GlobalManager.mapMgr.widgets[to.x, to.y].transform.position;
 
             float nodeLenght = 0;
-            Vector3 zero = Vector3.zero;
-            Vector3 one = Vector3.zero;
+            Vector3 firstCell = Vector3.zero;
+            Vector3 nextCell = Vector3.zero;
             // One cell length along the facing axis: cells [0,0] to [0,1] for vertical, [0,0] to
             // [1,0] for horizontal.
             switch (lastDirection)
             {
-                case 1:
-                case 0:
-                    zero = GlobalManager.mapMgr.widgets[0, 0].transform.position;
-                    one = GlobalManager.mapMgr.widgets[0, 1].transform.position;
+                case Def.Down:
+                case Def.Up:
+                    firstCell = GlobalManager.mapMgr.widgets[0, 0].transform.position;
+                    nextCell = GlobalManager.mapMgr.widgets[0, 1].transform.position;
                     break;
-                case 2:
-                case 3:
-                    zero = GlobalManager.mapMgr.widgets[0, 0].transform.position;
-                    one = GlobalManager.mapMgr.widgets[1, 0].transform.position;
+                case Def.Left:
+                case Def.Right:
+                    firstCell = GlobalManager.mapMgr.widgets[0, 0].transform.position;
+                    nextCell = GlobalManager.mapMgr.widgets[1, 0].transform.position;
                     break;
                 default:
                     Debug.LogError(lastDirection);
                     break;
             }
-            nodeLenght = Vector3.Distance(zero, one);
+            nodeLenght = Vector3.Distance(firstCell, nextCell);
             // Duration scales with distance. At 1.5 cell lengths with moveTime 0.33, the step
             // takes 0.495 s.
             var time = Vector3.Distance(moveTarget.position, target) / nodeLenght * moveTime;
@@ -357,7 +357,7 @@ public class MoveController : MonoBehaviour
                     }
                 }
             };
-            if (from == to && direction == -1)
+            if (from == to && direction == Def.Undefined)
             {
                 cb();
             }
