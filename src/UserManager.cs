@@ -813,8 +813,7 @@ public class UserManager : MonoSingleton<UserManager>
 
         roleProfile.damage = damage;
 
-        // The damage variable is reused here for defence.
-        damage = roleProfileInDB.defence;
+        int defence = roleProfileInDB.defence;
 
         spi = roleProfile.cuirass;
         equipProfile = null;
@@ -827,14 +826,14 @@ public class UserManager : MonoSingleton<UserManager>
                 equipProfile = equip.profile;
                 if (equipProfile != null)
                 {
-                    damage += EquipmentManager.CalculateHealth(spi.val + 1, equipProfile.defence);
+                    defence += EquipmentManager.CalculateHealth(spi.val + 1, equipProfile.defence);
                 }
                 else Debug.LogWarning(233);
             }
             else Debug.LogWarning(233);
         }
 
-        roleProfile.defence = damage;
+        roleProfile.defence = defence;
 
         #region 算上宝石
         // Gems are applied after both equipment totals, matching ResetRoleDamage and
@@ -1259,7 +1258,7 @@ public class UserManager : MonoSingleton<UserManager>
 
         string path = Aho.GetPlatformPath(this) + "Save/User/profile.unity3d";
 
-        EventDelegate.Callback _replase = () =>
+        EventDelegate.Callback loadDefaultProfile = () =>
         {
             if (SaveOrLoad.Load<UserProfile>("profile", true, ref p))
             {
@@ -1275,7 +1274,7 @@ public class UserManager : MonoSingleton<UserManager>
 
         if (replaceData)
         {
-            _replase();
+            loadDefaultProfile();
         }
         else
         {
@@ -1285,7 +1284,7 @@ public class UserManager : MonoSingleton<UserManager>
             }
             else
             {
-                _replase();
+                loadDefaultProfile();
             }
         }
 
@@ -1337,7 +1336,7 @@ public class UserManager : MonoSingleton<UserManager>
             itemOwn = new List<ItemData>();
 
             ItemData itemData = new ItemData();
-            itemData.hashId = 1100;
+            itemData.hashId = Def.ChongShengShiZiJia;
             itemData.amount = 5;
             itemOwn.Add(itemData);
 
@@ -1355,7 +1354,7 @@ public class UserManager : MonoSingleton<UserManager>
             {
                 itemOwn = new List<ItemData>();
                 ItemData itemData = new ItemData();
-                itemData.hashId = 1100;
+                itemData.hashId = Def.ChongShengShiZiJia;
                 itemData.amount = 5;
                 itemOwn.Add(itemData);
 

@@ -44,11 +44,11 @@ public class SPS
 
     public static SPS GetInstance(string key, string val)
     {
-        SPS spf = new SPS();
-        spf.key = key;
-        spf.val = val;
+        SPS sps = new SPS();
+        sps.key = key;
+        sps.val = val;
 
-        return spf;
+        return sps;
     }
 }
 
