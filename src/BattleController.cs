@@ -199,7 +199,7 @@ public class BattleController : MonoSingleton<BattleController>
 	/// </summary>
 	public void BeginInRoom(MonsterProfile monsterPf)
 	{
-		PowerButton.colorWeakness=0;
+		PowerButton.colorWeakness=PowerButton.Green;
 		battleTurns=0;
 		buffSkill=null;
 
@@ -280,13 +280,13 @@ public class BattleController : MonoSingleton<BattleController>
 						Debug.LogWarning("Not Find Move Target Location In Monster");
 					}
 
-					Role r2=uMgr.GetMonsterInDB(monsterPf.monsterKey);
+					Role monsterRole=uMgr.GetMonsterInDB(monsterPf.monsterKey);
 					// Only a boss with at least one auto skill gets a skill. It uses the first
 					// auto skill for its timing and the first entry in allSkills for its damage.
-					if(isBossBattle && r2!=null && r2.autoSkills.Count>0)
+					if(isBossBattle && monsterRole!=null && monsterRole.autoSkills.Count>0)
 					{
-						bossAutoSkill=r2.autoSkills[0];
-						bossSkillProfile=r2.allSkills[0].profile;
+						bossAutoSkill=monsterRole.autoSkills[0];
+						bossSkillProfile=monsterRole.allSkills[0].profile;
 					}
 					else
 					{
@@ -563,11 +563,11 @@ public class BattleController : MonoSingleton<BattleController>
 			{
 				//	正常攻击
 				int leftDamage=leftProfile.damage;
-				if(PowerButton.colorWeakness==1)
+				if(PowerButton.colorWeakness==PowerButton.Yellow)
 				{
 					leftDamage=Mathf.RoundToInt(leftDamage * .8f);
 				}
-				else if(PowerButton.colorWeakness==2)
+				else if(PowerButton.colorWeakness==PowerButton.Red)
 				{
 					leftDamage=Mathf.RoundToInt(leftDamage * .6f);
 				}
@@ -656,11 +656,11 @@ public class BattleController : MonoSingleton<BattleController>
 			{
 				int leftDamage=leftProfile.damage;
 				
-				if(PowerButton.colorWeakness==1)
+				if(PowerButton.colorWeakness==PowerButton.Yellow)
 				{
 					leftDamage=Mathf.RoundToInt(leftDamage * .8f);
 				}
-				else if(PowerButton.colorWeakness==2)
+				else if(PowerButton.colorWeakness==PowerButton.Red)
 				{
 					leftDamage=Mathf.RoundToInt(leftDamage * .6f);
 				}
@@ -855,17 +855,17 @@ public class BattleController : MonoSingleton<BattleController>
 					
 					// This local copy is read again after UpdateExp, so the level check and lvUped
 					// reflect the level after the experience is added.
-					RoleProfile leftProfile=uMgr.GetRoleProfile();
-					int lastLv=leftProfile.level;
+					RoleProfile roleProfile=uMgr.GetRoleProfile();
+					int lastLv=roleProfile.level;
 					
 					uMgr.UpdateGlod(winGlod);
 					uMgr.UpdateExp(winExp);
 					BattleResult.isWiner=true;
 					BattleResult.glodUped=winGlod;
 					BattleResult.expUped=winExp;
-					BattleResult.lvUped=leftProfile.level-lastLv;
+					BattleResult.lvUped=roleProfile.level-lastLv;
 
-					switch(leftProfile.level)
+					switch(roleProfile.level)
 					{
 					case 5:
 						if(!PlayerPrefs.HasKey("ACHIEVEMENT_ID_LEVEL_5"))

@@ -115,7 +115,7 @@ public class BattleController2 : MonoBehaviour {
                 int hashId = monsterNd.hashId;
                 // The node's ids are cleared before the death events run, so those events see the
                 // tile as empty; the old hashId is kept for the profile lookup.
-                monsterNd.typeId = 0;
+                monsterNd.typeId = Def.Empty;
                 monsterNd.hashId = 0;
                 MonsterProfile mp;
                 bool gameEnd = false;

@@ -8,7 +8,7 @@ public class PowerButton : MonoBehaviour
 	public const int Yellow = 1;
 	public const int Red = 2;
 	
-	public static int colorWeakness = 0;
+	public static int colorWeakness = Green;
 	
 	public int state { get; private set; }	// green(0), yellow(1), red(2)
 	
@@ -102,7 +102,7 @@ public class PowerButton : MonoBehaviour
 		
 		TweenScale tweenScale = GetComponent<TweenScale>();
 		
-		state = 0;
+		state = Green;
 		
 		collider.enabled = false;
 		
