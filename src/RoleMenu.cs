@@ -560,8 +560,8 @@ public class RoleMenu : UIMenu {
 
     private void ClickEquipmentTipSellInRole() {
         equipmentTip.OnPause();
-        StringPairInt uniqueString = equipmentsSpiInRole[selected];
-        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(uniqueString.key);
+        StringPairInt equipSpi = equipmentsSpiInRole[selected];
+        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(equipSpi.key);
         genericTip.SetType(Localization.Get("k579"),
                                 Localization.Get("k240") + "\n" +
                                 Localization.Get(eqProfile.equipmentNameCn) + "\n" +
@@ -658,15 +658,15 @@ public class RoleMenu : UIMenu {
     // Click to Equip
     private void ClickEquipmentTipEquipInBag() {
         equipmentTip.Open(false);
-        StringPairInt uniqueString = equipmentsSpiInBag[selected];
+        StringPairInt equipSpi = equipmentsSpiInBag[selected];
         StringPairInt putInBag = null;
         bool cancel = false;
-        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(uniqueString.key);
+        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(equipSpi.key);
         // An Unknown type does nothing but log a warning and resume the menu.
         switch (eqProfile.equipmentType) {
             case EquipmentType.Unknown:
                 cancel = true;
-                Debug.LogWarning(string.Format("Key = {0}, Type = {1}", uniqueString.key, eqProfile.equipmentType));
+                Debug.LogWarning(string.Format("Key = {0}, Type = {1}", equipSpi.key, eqProfile.equipmentType));
                 OnResume();
                 break;
             case EquipmentType.Head:
@@ -674,24 +674,24 @@ public class RoleMenu : UIMenu {
                 // The ratio is read before EquipHead changes max health. Reading it afterwards
                 // would give the new-max ratio and lose the old fill level.
                 float healthAmount = userMgr.GetHealthAmount(previewIndex);
-                userMgr.EquipHead(previewIndex, uniqueString);
+                userMgr.EquipHead(previewIndex, equipSpi);
                 userMgr.SetHealth(previewIndex, Mathf.RoundToInt(healthAmount * userMgr.GetMaxHealth(previewIndex)));
                 break;
             case EquipmentType.Weapon:
                 putInBag = userMgr.GetWeapon(previewIndex);
-                userMgr.EquipWeapon(previewIndex, uniqueString);
+                userMgr.EquipWeapon(previewIndex, equipSpi);
                 break;
             case EquipmentType.Cuirass:
                 putInBag = userMgr.GetCuirass(previewIndex);
-                userMgr.EquipCuirass(previewIndex, uniqueString);
+                userMgr.EquipCuirass(previewIndex, equipSpi);
                 break;
         }
 	
-	 if (cancel == false) {
+	 if (!cancel) {
 		
         // The new piece leaves the bag before the old piece goes in, so the old one is never
         // confused with or removed as the new one.
-        userMgr.RemoveFromBag(uniqueString);
+        userMgr.RemoveFromBag(equipSpi);
         if (!StringPairInt.IsNullOrEmpty(putInBag)) {
             userMgr.PutInBag(putInBag);
         }
@@ -705,8 +705,8 @@ public class RoleMenu : UIMenu {
 
     private void ClickEquipmentTipSellInBag() {
         equipmentTip.OnPause();
-        StringPairInt uniqueString = equipmentsSpiInBag[selected];
-        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(uniqueString.key);
+        StringPairInt equipSpi = equipmentsSpiInBag[selected];
+        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(equipSpi.key);
         genericTip.SetType(Localization.Get("k579"),
                                 Localization.Get("k240") + "\n" +
                                 Localization.Get(eqProfile.equipmentNameCn) + "\n" +
@@ -733,9 +733,9 @@ public class RoleMenu : UIMenu {
             OnResume();
         };
         equipmentTip.Open(false);
-        StringPairInt uniqueString = equipmentsSpiInBag[selected];
-        userMgr.RemoveFromBag(uniqueString);
-        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(uniqueString.key);
+        StringPairInt equipSpi = equipmentsSpiInBag[selected];
+        userMgr.RemoveFromBag(equipSpi);
+        EquipmentProfile eqProfile = userMgr.GetEquipmentProfileInDB(equipSpi.key);
         userMgr.UpdateGlod(Mathf.FloorToInt(eqProfile.buy * 0.6f));
         UpdateUIEquipmentsInBag();
     }

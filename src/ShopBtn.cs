@@ -10,7 +10,6 @@ public class ShopBtn : MonoBehaviour
 		HongYaoShi,
 		Diamond}
 
-	;
 	public enum GoodsType{
 		HpUp,
 		AtkUp,
@@ -22,7 +21,6 @@ public class ShopBtn : MonoBehaviour
 		HuangYaoShi,
 		HongYaoShi}
 
-	;
 	public CostType costType;
 	public GoodsType goodsType;
 	

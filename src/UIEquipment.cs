@@ -40,9 +40,9 @@ public class UIEquipment : MonoBehaviour
     {
         // A null or empty key means an empty slot: the level label is hidden and the placeholder
         // sprite returns.
-        var b = spi != null && spi.key != string.Empty;
-        labLv.gameObject.SetActive(b);
-        if (b)
+        var hasEquipment = spi != null && spi.key != string.Empty;
+        labLv.gameObject.SetActive(hasEquipment);
+        if (hasEquipment)
         {
             var ep = MonoSingleton<UserManager>.Instance.equipMgr.GetEquipment(spi.key);
             if (ep != null)

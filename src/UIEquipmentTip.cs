@@ -25,16 +25,16 @@ public class UIEquipmentTip : UIBehaviour
         sellOrEquip,
         sellOrUnEquip
     }
-    public void UpdatePanel(StringPairInt ep, State state)
+    public void UpdatePanel(StringPairInt spi, State state)
     {
-        var equip = MonoSingleton<UserManager>.Instance.equipMgr.GetEquipment(ep.key);
+        var equip = MonoSingleton<UserManager>.Instance.equipMgr.GetEquipment(spi.key);
         if (equip != null)
         {
             icon.atlas = equip.atlas;
             icon.spriteName = equip.icon;
             // Name text is a localization key looked up per language.
             labInfo.text = Localization.Get("k589") + Localization.Get(equip.profile.equipmentNameCn) + "\n";
-            labInfo.text += Localization.Get("k615") + ep.val + "\n";
+            labInfo.text += Localization.Get("k615") + spi.val + "\n";
             labInfo.text += Localization.Get("k590") + rateText[(int)equip.profile.rateType] + "\n";
             switch (equip.profile.equipmentType)
             {
@@ -44,13 +44,13 @@ public class UIEquipmentTip : UIBehaviour
                 case EquipmentType.Head:
                     // Stats are computed for one level above the stored one. With a stored level
                     // of 2 and a base of 50, the call is CalculateHealth(3, 50) = 120.
-                    labInfo.text += Localization.Get("k594") + EquipmentManager.CalculateHealth(ep.val + 1, equip.profile.health);
+                    labInfo.text += Localization.Get("k594") + EquipmentManager.CalculateHealth(spi.val + 1, equip.profile.health);
                     break;
                 case EquipmentType.Weapon:
-                    labInfo.text += Localization.Get("k592") + EquipmentManager.CalculateHealth(ep.val + 1, equip.profile.damage);
+                    labInfo.text += Localization.Get("k592") + EquipmentManager.CalculateHealth(spi.val + 1, equip.profile.damage);
                     break;
                 case EquipmentType.Cuirass:
-                    labInfo.text += Localization.Get("k593") + EquipmentManager.CalculateHealth(ep.val + 1, equip.profile.defence);
+                    labInfo.text += Localization.Get("k593") + EquipmentManager.CalculateHealth(spi.val + 1, equip.profile.defence);
                     break;
             }             
             description.text = Localization.Get(equip.profile.description);

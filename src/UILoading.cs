@@ -32,7 +32,7 @@ public class UILoading : MonoBehaviour
         // Scales progress so the bar is full at 0.9. For example, 1506 * 0.9 * 30/27 = 1506, and
         // 1506 + 4 = 1510, which is max.
         var progressScale = 30f / 27f;
-        var amount = 1506;
+        var amount = max - min;
 
         labProgress.text = string.Empty;
         string loadSceneName = string.Empty;
@@ -69,7 +69,7 @@ public class UILoading : MonoBehaviour
 
                 // 加载角色地图表现 
                 var jdb = false;
-                var file = new string[]
+                var bundleNames = new string[]
                 {
                     "LoadToPlayxuzhang",
                     "LoadToPlaydilao",
@@ -86,11 +86,11 @@ public class UILoading : MonoBehaviour
                 {
                     jdb = true;
                 }
-                var prefab = file[GlobalManager.mapIndex];
-                    var url = "file://" + Application.streamingAssetsPath + "/" + prefab + ".unity3d";
+                var bundleName = bundleNames[GlobalManager.mapIndex];
+                    var url = "file://" + Application.streamingAssetsPath + "/" + bundleName + ".unity3d";
                     if (Application.platform == RuntimePlatform.Android)
                     {
-                        url = Application.streamingAssetsPath + '/' + prefab + ".unity3d";
+                        url = Application.streamingAssetsPath + '/' + bundleName + ".unity3d";
                     }
                     var www = new WWW(url);
                     while (www.progress < 0.9f)
@@ -108,11 +108,11 @@ public class UILoading : MonoBehaviour
                     // A bundle that fails to load stops the game, as missing map data does.
                     if(bundle == null)
                     {
-                        Debug.LogWarning("Can Not Load " + prefab);
+                        Debug.LogWarning("Can Not Load " + bundleName);
                         Application.Quit();
                         yield break;
                     }
-                    var request = bundle.LoadAsync(prefab, typeof(LoadToPlay));
+                    var request = bundle.LoadAsync(bundleName, typeof(LoadToPlay));
                     while (request.progress < 0.9f)
                     {
                         yield return 1;
@@ -137,23 +137,23 @@ public class UILoading : MonoBehaviour
 
                 yield return 3;
                 // 加载角色
-                file = new string[]
+                bundleNames = new string[]
                 {
                     "zhanshiInMap",
                     "cikeInMap",
                     "mofashiInMap"
                 };
 
-                prefab = file[MonoSingleton<UserManager>.Instance.profile.currentRole];
+                bundleName = bundleNames[MonoSingleton<UserManager>.Instance.profile.currentRole];
                 // Classic mode always uses the first role, whatever role the profile has chosen.
                 if(jdb)
                 {
-                    prefab = file[0];
+                    bundleName = bundleNames[0];
                 }
-                    url = "file://" + Application.streamingAssetsPath + "/" + prefab + ".unity3d";
+                    url = "file://" + Application.streamingAssetsPath + "/" + bundleName + ".unity3d";
                     if (Application.platform == RuntimePlatform.Android)
                     {
-                        url = Application.streamingAssetsPath + '/' + prefab + ".unity3d";
+                        url = Application.streamingAssetsPath + '/' + bundleName + ".unity3d";
                     }
                     www = new WWW(url);
                     while (www.progress < 0.9f)
@@ -170,11 +170,11 @@ public class UILoading : MonoBehaviour
                     bundle = www.assetBundle;
                     if(bundle == null)
                     {
-                        Debug.LogWarning("Can Not Load " + prefab);
+                        Debug.LogWarning("Can Not Load " + bundleName);
                         Application.Quit();
                         yield break;
                     }
-                    request = bundle.LoadAsync(prefab, typeof(GameObject));
+                    request = bundle.LoadAsync(bundleName, typeof(GameObject));
                     while (request.progress < 0.9f)
                     {
                         yield return 1;

@@ -11,8 +11,8 @@ public class UISelectTiper : MonoBehaviour
     public GameObject unmoveableTip;
     public GameObject tipRoot;
 
-    List<GameObject> list0 = new List<GameObject>();
-    List<GameObject> list1 = new List<GameObject>();
+    List<GameObject> moveablePool = new List<GameObject>();
+    List<GameObject> unmoveablePool = new List<GameObject>();
 
     public void Select(Vector3 worldPos, bool moveable)
     {
@@ -21,26 +21,26 @@ public class UISelectTiper : MonoBehaviour
         List<GameObject> list = null;
         if (moveable)
         {
-            list = list0;
+            list = moveablePool;
             prefab = moveableTip;
         }
         else
         {
-            list = list1;
+            list = unmoveablePool;
             prefab = unmoveableTip;
         }
 
         // An object is reused from the end of the pool, and a new one is created only when the
         // pool is empty.
-        int can = list.Count;
-        if (can == 0)
+        int count = list.Count;
+        if (count == 0)
         {
             go = NGUITools.AddChild(tipRoot, prefab);
         }
         else
         {
-            go = list[can - 1];
-            list.RemoveAt(can - 1); 
+            go = list[count - 1];
+            list.RemoveAt(count - 1); 
         }
 
         go.SetActive(true);
